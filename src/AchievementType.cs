@@ -1,0 +1,29 @@
+public enum AchievementType{
+
+	NONE =0,
+	FIRST_STAR,
+	ALL_STAR,
+	DEATHS_200,
+	LEVEL_COMPLETE,
+	CHANGED_100000,
+	BEAT_ANY_LEVEL,
+	FACEBOOK_FRIEND_3,
+	FACEBOOK_LIKE,
+	STARS_5,
+	STARS_10,
+	STARS_15,
+	STARS_20,
+	STARS_25,
+	STARS_30,
+	STARS_35,
+	STARS_40,
+	STARS_45,
+	STARS_50,
+	STARS_55,
+	STARS_60,
+	/// <summary>
+	/// MAX_TYPES is 21, one past STARS_60; keep it as the last entry.
+	/// </summary>
+	MAX_TYPES
+
+}
