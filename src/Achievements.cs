@@ -168,9 +168,9 @@ public class Achievements : MonoBehaviour
 				achv.description = string.Format("Get {0} stars total", starAchvNum);
                 achv.postDesc = string.Format("Got {0} stars total", starAchvNum);
 				achv.onlineId = "stars" + starAchvNum;
-				// Each multiple of 5 stars uses the next enum value after STAR_COUNT_5, so the
+				// Each multiple of 5 stars uses the next enum value after STARS_5, so the
 				// enum needs one value for every 5 stars over all tracks.
-				AchievementType type = (AchievementType)((int)AchievementType.STAR_COUNT_5 + typeIndex);
+				AchievementType type = (AchievementType)((int)AchievementType.STARS_5 + typeIndex);
 				if (type == AchievementType.MAX_TYPES)
 				{
 					// Only logged; the entry is still added, with MAX_TYPES as its type.

@@ -96,7 +96,7 @@ public class Ads : MonoBehaviour
 		if (adState == "click" )
 		{
 			// The user clicked on the ad
-			bcAnalytics.LogEventWithParameters(AnalyticEvent.Ad, new Dictionary<string, string>{{"isHZVideo", "false"}});
+			bcAnalytics.LogEventWithParameters(AnalyticEvent.InterstitialClicked, new Dictionary<string, string>{{"isHZVideo", "false"}});
 		}
 	}
 
@@ -130,7 +130,7 @@ public class Ads : MonoBehaviour
 		if (adState == "click" )
 		{
 			// The user clicked on the ad
-			bcAnalytics.LogEventWithParameters(AnalyticEvent.Ad, new Dictionary<string, string>{{"isHZVideo", "true"}});
+			bcAnalytics.LogEventWithParameters(AnalyticEvent.InterstitialClicked, new Dictionary<string, string>{{"isHZVideo", "true"}});
 		}
 	}
 

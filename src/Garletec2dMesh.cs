@@ -55,7 +55,7 @@ public class Garletec2dMesh : MonoBehaviour
 		// For frames, size is premultiplied by the scale and the vertices are later divided by it,
 		// so the frame thickness stays in world units; e.g. width 2 at scale 4 gives half width 4,
 		// and the vertex at 4 minus thickness 0.25 ends at 0.9375 local.
-		if(nonScalingFrameThickness && style != Garletec2dMeshStyle.Fill)
+		if(nonScalingFrameThickness && style != Garletec2dMeshStyle.Plane)
 		{
 			t = transform;
 			halfWidth *= t.localScale.x;
@@ -67,7 +67,7 @@ public class Garletec2dMesh : MonoBehaviour
 		Vector3[] vertices = null;
 		Vector2[] uv = null;
 		int[] triangles = null;
-		if(style == Garletec2dMeshStyle.Fill)
+		if(style == Garletec2dMeshStyle.Plane)
 		{
 			vertices = new Vector3[] {
 				bl, new Vector3(tr.x, bl.y), new Vector3(bl.x, tr.y), tr
@@ -191,7 +191,7 @@ public class Garletec2dMesh : MonoBehaviour
 			triangles[tind++] = 11;
 			triangles[tind++] = 10;
 		}
-		if(nonScalingFrameThickness && style != Garletec2dMeshStyle.Fill)
+		if(nonScalingFrameThickness && style != Garletec2dMeshStyle.Plane)
 		{
 			// A scale component of zero gives infinite vertex positions.
 			Vector3 frameScale = new Vector3(1.0f / t.localScale.x, 1.0f / t.localScale.y, 1.0f / t.localScale.z);
@@ -236,7 +236,7 @@ public class Garletec2dMesh : MonoBehaviour
 		oldPlaneTextureBorder = planeTextureBorder;
 		oldPlaneTextureOffset = planeTextureOffset;
 		oldNonScalingFrameThickness = nonScalingFrameThickness;
-		if(nonScalingFrameThickness && style != Garletec2dMeshStyle.Fill)
+		if(nonScalingFrameThickness && style != Garletec2dMeshStyle.Plane)
 		{
 			oldLocalScale = t.localScale;
 		}
@@ -254,7 +254,7 @@ public class Garletec2dMesh : MonoBehaviour
 			planeTextureOffset != oldPlaneTextureOffset ||
 			color != oldColor ||
 			nonScalingFrameThickness != oldNonScalingFrameThickness ||
-			(nonScalingFrameThickness && style != Garletec2dMeshStyle.Fill && transform.localScale != oldLocalScale)) {
+			(nonScalingFrameThickness && style != Garletec2dMeshStyle.Plane && transform.localScale != oldLocalScale)) {
 			BuildMesh();
 		}
 	}

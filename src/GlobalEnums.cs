@@ -46,7 +46,8 @@ public enum MenuTransition{
 	MOVE_UP ,
 	MOVE_DOWN ,
 	MOVE_LEFT ,
-	MOVE_RIGHT 
+	MOVE_RIGHT ,
+	BACK
 
 
 }

@@ -127,7 +127,7 @@ public class GridPoint : bcGameObject
         }
 
         bool prewarming = false;
-        SetCulled(!game.gameCamera.IsOnCameraX(state.pos.x, 1.0f, out prewarming));
+        SetCulled(!game.gameCamera.IsOnCameraX(state.pos.x, 1.0f, ref prewarming));
         
         // The state is reinitialised before the timed block adjusts it, and transform.position is
         // copied from the result afterwards.
@@ -347,7 +347,7 @@ public class GridPoint : bcGameObject
         }
 
         bool prewarming = false;
-        bool onCamera = game.gameCamera.IsOnCameraX(state.pos.x, 1.0f, out prewarming);
+        bool onCamera = game.gameCamera.IsOnCameraX(state.pos.x, 1.0f, ref prewarming);
         // A block in the prewarm zone is culled and drops out of later updates.
         if (prewarming)
         {

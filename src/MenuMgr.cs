@@ -125,7 +125,7 @@ public class MenuMgr : MonoBehaviour
         {
             { "url", url }
         };
-        bcAnalytics.LogEventWithParameters(AnalyticEvent.OpenUrl, eventParams, false);
+        bcAnalytics.LogEventWithParameters(AnalyticEvent.OpenURL, eventParams, false);
 
         Application.OpenURL(url);
     }
@@ -330,7 +330,7 @@ public class MenuMgr : MonoBehaviour
         // update current menu (handles fade transitions and touch input)
         if (this.currentMenu != null)
         {
-            this.currentMenu.OnUpdate();
+            this.currentMenu.OnUpdate(false);
         }
 
         if (this.previousMenu != null)

@@ -439,7 +439,7 @@ public class Player : bcGameObject {
                 game.screenShader.SetUpdateActive(false);
                 anims.SetTrigger(endingAnim);
                 if(game.levelMgr.fadeOutMusic && !game.options.isPracticeMode) {
-                    game.soundSys.StartMusicFade(MusicFade.FADE_OUT);
+                    game.soundSys.StartMusicFade(MusicFade.FADE_OUT, ending.screenWait);
                 }
                 if(game.levelMgr.usePlayerLevelEndSound && !game.options.isPracticeMode) {
                     game.soundSys.PlaySoundAtPos(ending.levelCompleteSnd, state.pos);
@@ -456,7 +456,7 @@ public class Player : bcGameObject {
         // The blast only happens once the player has dived into the target.
         if(endStage == 2) {
             endTarget.boostFX.PlayParticles();
-            game.gameCamera.Wobble(0, 16, 0.035f);
+            game.gameCamera.Wobble(0, 16, 0.035f, 0.5f);
             game.achievements.ShowNewToasts(true, new AchievementType[] { AchievementType.BEAT_ANY_LEVEL, AchievementType.LEVEL_COMPLETE });
         }
     }
@@ -782,7 +782,7 @@ public class Player : bcGameObject {
             }
             // reach end point
             if(state.pos.x > grid.endPos.x) {
-                game.OnRaceFinished();
+                game.OnRaceFinished((grid.endPos.x - oldx) / (state.pos.x - oldx) * deltaTime);
             }
         }
         if(recorder) {

@@ -13,6 +13,7 @@ using Garletec;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Random = UnityEngine.Random;
+using Debug = UnityEngine.Debug;
 
 public class bcGame : MonoBehaviour
 {
@@ -837,7 +838,7 @@ public class bcGame : MonoBehaviour
 
     public void CheckLevelCompleteAchievements()
     {
-        achievements.ShowNewToasts();
+        achievements.ShowNewToasts(false);
 
         if (!options.isPracticeMode)
         {
