@@ -83,7 +83,7 @@ public class BeatMover : MovingObject
         float t = game.timingHelper.GetTiming(beatLine, blendTime);
         // Steps count from startBeat and never go negative; step 0 leaves the object in its
         // initial pose.
-        int idx = Mathf.Max(game.timingHelper.GetBeatNum(beatLine, blendTime) - startBeat, 0);
+        int idx = Mathf.Max(game.timingHelper.GetBeatNum(beatLine, game.GetCourseTime()) - startBeat, 0);
         // maxSteps of 0 means unlimited; otherwise motion stops after maxSteps beats.
         bool hasOffset = (idx > 0) && ((idx <= maxSteps) || (maxSteps == 0));
 

@@ -782,7 +782,7 @@ public class Player : bcGameObject {
             }
             // reach end point
             if(state.pos.x > grid.endPos.x) {
-                game.OnRaceFinished((grid.endPos.x - oldx) / (state.pos.x - oldx) * deltaTime);
+                game.OnRaceFinished((grid.endPos.x - state.oldPos.x) / (state.pos.x - state.oldPos.x) * deltaTime);
             }
         }
         if(recorder) {

@@ -1001,7 +1001,7 @@ public class bcGame : MonoBehaviour
         {
             if (isMenuGame)
             {
-                levelMgr.StartMusic(null);  // stop menu music
+                levelMgr.StartMusic(null);  // start menu music
                 courseTime = 0.0f;
             }
         }

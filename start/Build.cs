@@ -99,11 +99,6 @@ static partial class Host
 
 	static ParticleExtras Fx(string name) { return EngineHost.Prefab(() => FxObj(name)); }
 
-	static Color[] Colors(params string[] hex)
-	{
-		return Array.ConvertAll(hex, h => new Color(Convert.ToInt32(h.Substring(0, 2), 16) / 255f, Convert.ToInt32(h.Substring(2, 2), 16) / 255f, Convert.ToInt32(h.Substring(4, 2), 16) / 255f));
-	}
-
 	// UI objects.
 	static GameObject Ui(string name, Object parent, float w = 200, float h = 50)
 	{

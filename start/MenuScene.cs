@@ -63,6 +63,7 @@ static partial class Host
 		skins.skinBtnPrefab = EngineHost.Prefab(() => Item<SkinBtn>("SkinBtn", "", b => { b.newNotification = Tmp(b, "New", "NEW").gameObject; b.grayScaleMat = Mat("grayscale"); }));
 		skins.skinScroller = Scroller(skins, "Skins");
 		skins.runner = Runner(skins, Player.ControlType.TAP_JUMP);
+		skins.runner.transform.localScale = Vector3.one * 100;
 		skins.runnerCenter = new Vector2(0, -150);
 		Nav(skins, "Back", null, "BACK");
 

@@ -13,18 +13,13 @@ static partial class Host
 		Add<GameOptions>(g);
 		Add<TrackManager>(g, m => m.tracks = new[]
 		{
-			Track("groove", "First Groove", "Level1", ""),
+			Track("warmup", "Warm Up", "Level1", ""),
 			Track("hover", "Hover Drive", "Level2", "stars5"),
 			Track("deep", "Deep Space", "Level3", "deep_space"),
 		});
-		Add<Customization>(g, c => c.skins = new[]
-		{
-			Skin("Classic", ""),
-			Skin("Shades", "firstStar", 0),
-			Skin("Party", "anylevel", 0, 1),
-			Skin("Prototype", ""),
-		});
-		g.GetComponent<Customization>().skins[3].hide = true;
+		Customization.SkinInfo unreleased = Skin("Prototype", "");
+		unreleased.hide = true;
+		Add<Customization>(g, c => c.skins = new[] { Skin("Classic", ""), Skin("Shades", "firstStar", 0), Skin("Party", "anylevel", 0, 1), unreleased });
 		Add<LevelStats>(g);
 		Add<GameCenter>(g);
 		Add<bcFaceBook>(g);

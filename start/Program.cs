@@ -22,13 +22,15 @@ static partial class Host
 		EngineHost.RegisterResource("PersistentGame", PersistentGame);
 		EngineHost.RegisterResource("UpsellCanvas", UpsellCanvas);
 		SceneManager.LoadScene("MainMenu");
+		Frames(1); // the first frame loads it
 		string line;
 		while (!EngineHost.quitRequested && (line = Console.ReadLine()) != null)
 		{
 			string[] a = line.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
 			try
 			{
-				if (a.Length > 0 && !Run(a))
+				// Blank lines and # comments are skipped.
+				if (a.Length > 0 && !a[0].StartsWith("#") && !Run(a))
 				{
 					break;
 				}

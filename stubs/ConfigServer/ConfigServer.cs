@@ -43,7 +43,16 @@ public class ConfigServer
 			while (true)
 			{
 				using (var client = listener.AcceptTcpClient())
-					Answer(client.GetStream());
+				{
+					try
+					{
+						Answer(client.GetStream());
+					}
+					catch (IOException)
+					{
+						// The client went away before the answer.
+					}
+				}
 			}
 		}
 		catch (SocketException)

@@ -25,7 +25,7 @@ namespace UnityEngine
 		internal bool done;
 	}
 
-	// A scene load: progress climbs to 0.9 over a few frames and holds there until
+	// A scene load: progress climbs to 0.9 over about a second and holds there until
 	// allowSceneActivation; the scene then loads at the start of the next frame.
 	public class AsyncOperation : YieldInstruction
 	{

@@ -89,7 +89,7 @@ namespace UnityEngine
 				}
 				else
 				{
-					op.progress = Math.Min(0.9f, op.progress + 0.3f);
+					op.progress = Math.Min(0.9f, op.progress + 0.015f);
 				}
 			}
 			Component[] frame = components.Where(c => c.on && Framed(c.GetType())).OrderBy(Order).ToArray();

@@ -9,18 +9,21 @@ namespace UnityEngine
 {
 	public class WWW
 	{
-		volatile bool done;
+		readonly Thread thread;
 		string result, failure;
 
 		public string url { get; private set; }
-		public bool isDone { get { return done; } }
-		public string error { get { return done ? failure : null; } }
-		public string text { get { return done ? result ?? "" : ""; } }
+		// Frames here run faster than real time, so asking waits for the request to end: a reply comes on the frame
+		// it is first looked for, whatever the machine's speed.
+		public bool isDone { get { thread.Join(); return true; } }
+		public string error { get { return isDone ? failure : null; } }
+		public string text { get { return isDone ? result ?? "" : ""; } }
 
 		public WWW(string url)
 		{
 			this.url = url;
-			ThreadPool.QueueUserWorkItem(_ => Fetch());
+			thread = new Thread(Fetch) { IsBackground = true };
+			thread.Start();
 		}
 
 		void Fetch()
@@ -42,7 +45,6 @@ namespace UnityEngine
 			{
 				failure = e.Message;
 			}
-			done = true;
 		}
 	}
 }

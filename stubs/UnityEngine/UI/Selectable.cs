@@ -1,4 +1,5 @@
 // Engine stand-in: UI controls (Selectable, Button, Toggle, Slider); values change from code or EngineHost.Click.
+using System;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 
@@ -20,6 +21,7 @@ namespace UnityEngine.UI
 
 	public class Button : Selectable, IPointerClickHandler
 	{
+		[Serializable]
 		public class ButtonClickedEvent : UnityEvent { }
 
 		public ButtonClickedEvent onClick = new ButtonClickedEvent();
@@ -35,19 +37,20 @@ namespace UnityEngine.UI
 
 	public class Toggle : Selectable, IPointerClickHandler
 	{
+		[Serializable]
 		public class ToggleEvent : UnityEvent<bool> { }
 
 		public ToggleEvent onValueChanged = new ToggleEvent();
-		bool on;
+		bool state;
 
 		public bool isOn
 		{
-			get { return on; }
+			get { return state; }
 			set
 			{
-				if (on != value)
+				if (state != value)
 				{
-					on = value;
+					state = value;
 					onValueChanged.Invoke(value);
 				}
 			}
@@ -64,6 +67,7 @@ namespace UnityEngine.UI
 
 	public class Slider : Selectable
 	{
+		[Serializable]
 		public class SliderEvent : UnityEvent<float> { }
 
 		public float minValue;
