@@ -41,6 +41,8 @@ public class GameOptions : MonoBehaviour
     {
         musicVolume = PlayerPrefs.GetFloat("MusicVolume", 1f);
         soundVolume = PlayerPrefs.GetFloat("SoundVolume", 1f);
+        unmutedMusic = musicVolume > 0f ? musicVolume : 1f;
+        unmutedSound = soundVolume > 0f ? soundVolume : 1f;
         showDebugInfo = PlayerPrefs.GetInt("ShowDebugInfo", 0) != 0;
         showStats = PlayerPrefs.GetInt("ShowStats", 0) != 0;
         statsDetailed = PlayerPrefs.GetInt("StatsDetailed", 0) != 0;
