@@ -64,7 +64,11 @@ public class ConfigServer
 	void Answer(NetworkStream stream)
 	{
 		var reader = new StreamReader(stream, Encoding.ASCII);
-		string request = reader.ReadLine() ?? "";
+		string request = reader.ReadLine();
+		if (request == null)
+		{
+			return; // a connection that only checks the server is up
+		}
 		while (!string.IsNullOrEmpty(reader.ReadLine()))
 		{
 		}
