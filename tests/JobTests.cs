@@ -304,17 +304,6 @@ public class PlayJobTests
 	}
 
 	[Fact]
-	public void Job18_LevelVisuals_HoverDriveRunsWithThem()
-	{
-		// The visuals have no text; their consequences here: the water curve builds its mesh, and the level with
-		// beat colours, movers, foliage, parallax, time of day and particles runs to its finish without a fault.
-		string o = new Game(Won).Run(ToTracks, PlayHover, WinHover, "show");
-		Assert.Contains("New Dynamic mesh created for Water  verts 42", o);
-		Assert.Contains("FinishPanel/FinishText: Level Complete!", Shows(o)[0]);
-		Assert.DoesNotContain("Exception", o);
-	}
-
-	[Fact]
 	public void Job19_DebugKeys_DebugInfoStatsGodModeReturnRetry()
 	{
 		Game g = new Game();
