@@ -13,7 +13,7 @@ public class FoliageBounds : bcGameObject
     public bool     onlyCheckChildren = true;
 	public float 	calcEdgeSize = 25f;
 
-	bool			lastOnScreen = true;
+	bool			lastOnScreen = false;
 
 	void Start()
     {

@@ -34,7 +34,7 @@ static partial class Host
 		GameObject sun = Go("Sun", null, 20, 6);
 		Add<TOD_Rotater>(sun, r => r.sunSprite = Sr(Go("SunSprite", sun, 0, 3), "sun"));
 		Add<ParallaxLayer>(Sr(Go("Hills", Go("Zone").AddComponent<LevelZone>()), "hills"), p => p.scrollScale = new Vector3(0.5f, 0.8f, 1));
-		GameObject plants = Go("Plants", null, 30, 0);
+		GameObject plants = Go("Plants", null, 8, 0);
 		Add<FoliageBounds>(plants, f => f.extents = new Vector2(3, 3));
 		Add<Foliage>(Sr(Go("Fern", plants, -1, 0), "fern"), f => { f.rotateDegs = 10; f.scale = new Vector2(0.1f, 0.1f); f.beatLine = 0; });
 		GameObject bloom = Go("Bloom", plants, 1, 0);

@@ -66,7 +66,7 @@ public class LevelVisualsTests
 		// Time of day moves from the level's 0.25 toward the Dusk zone's 0.6 and back as the camera passes.
 		Assert.Equal(0.25f, timeOfDay[0], 2);
 		Assert.True(timeOfDay.Max() > 0.4f && timeOfDay.Last() < timeOfDay.Max(), "time of day " + timeOfDay.Max());
-		// The fern sways with the beat.
+		// The fern, on screen from the start, sways with the beat.
 		Assert.True(fern.Distinct().Count() > 10, "fern still");
 	}
 }
