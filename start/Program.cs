@@ -40,6 +40,7 @@ static partial class Host
 				Console.WriteLine("error: " + line.Trim() + ": " + e.Message);
 			}
 		}
+		PlayerPrefs.Save(); // as the engine saves them when the player quits
 	}
 
 	// One command; false to quit.

@@ -1,4 +1,5 @@
-// Engine stand-in: PlayerPrefs in a text file (UNITY_PLAYERPREFS, default ./playerprefs.txt), written on each change.
+// Engine stand-in: PlayerPrefs in a text file (UNITY_PLAYERPREFS, default ./playerprefs.txt), written by Save and when
+// the player quits, as the engine does.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -47,21 +48,15 @@ namespace UnityEngine
 			return Prefs.TryGetValue(key, out v) && v is T ? (T)v : defaultValue;
 		}
 
-		static void Set(string key, object value)
-		{
-			Prefs[key] = value;
-			Save();
-		}
-
 		public static int GetInt(string key, int defaultValue = 0) { return Get(key, defaultValue); }
 		public static float GetFloat(string key, float defaultValue = 0f) { return Get(key, defaultValue); }
 		public static string GetString(string key, string defaultValue = "") { return Get(key, defaultValue); }
-		public static void SetInt(string key, int value) { Set(key, value); }
-		public static void SetFloat(string key, float value) { Set(key, value); }
-		public static void SetString(string key, string value) { Set(key, value); }
+		public static void SetInt(string key, int value) { Prefs[key] = value; }
+		public static void SetFloat(string key, float value) { Prefs[key] = value; }
+		public static void SetString(string key, string value) { Prefs[key] = value; }
 		public static bool HasKey(string key) { return Prefs.ContainsKey(key); }
-		public static void DeleteKey(string key) { Prefs.Remove(key); Save(); }
-		public static void DeleteAll() { Prefs.Clear(); Save(); }
+		public static void DeleteKey(string key) { Prefs.Remove(key); }
+		public static void DeleteAll() { Prefs.Clear(); }
 
 		public static void Save()
 		{
