@@ -44,12 +44,6 @@ namespace UnityEngine
 	{
 		public static int width { get; private set; } = 1280;
 		public static int height { get; private set; } = 720;
-
-		public static void SetResolution(int width, int height, bool fullscreen)
-		{
-			Screen.width = width;
-			Screen.height = height;
-		}
 	}
 
 	public static class ScreenCapture
@@ -61,8 +55,6 @@ namespace UnityEngine
 	public class ParticleSystem : Component
 	{
 		public bool isPlaying { get; private set; }
-		public bool isEmitting { get; private set; }
-		public int particleCount { get; private set; }
 		public bool loop { get; set; } = true;
 		public float startSize { get; set; } = 1f;
 
@@ -70,7 +62,7 @@ namespace UnityEngine
 		{
 			foreach (ParticleSystem p in Systems(withChildren))
 			{
-				p.isPlaying = p.isEmitting = true;
+				p.isPlaying = true;
 			}
 		}
 
@@ -79,21 +71,12 @@ namespace UnityEngine
 		{
 			foreach (ParticleSystem p in Systems(withChildren))
 			{
-				p.isPlaying = p.isEmitting = false;
+				p.isPlaying = false;
 			}
-		}
-
-		public void Emit(int count)
-		{
-			particleCount += count;
 		}
 
 		public void Clear(bool withChildren = true)
 		{
-			foreach (ParticleSystem p in Systems(withChildren))
-			{
-				p.particleCount = 0;
-			}
 		}
 
 		ParticleSystem[] Systems(bool withChildren)

@@ -1,5 +1,4 @@
 // Engine stand-in: Component, Behaviour and MonoBehaviour (lifecycle state, coroutines, Invoke).
-using System;
 using System.Collections;
 
 namespace UnityEngine
@@ -15,7 +14,6 @@ namespace UnityEngine
 
 		public bool CompareTag(string tag) { return gameObject.CompareTag(tag); }
 
-		public Component GetComponent(Type type) { return gameObject.GetComponent(type); }
 		public T GetComponent<T>() { return gameObject.GetComponent<T>(); }
 		public T[] GetComponents<T>() { return gameObject.GetComponents<T>(); }
 		public T GetComponentInChildren<T>(bool includeInactive = false) { return gameObject.GetComponentInChildren<T>(includeInactive); }
@@ -51,14 +49,6 @@ namespace UnityEngine
 	{
 		public Coroutine StartCoroutine(IEnumerator routine) { return EngineHost.StartRoutine(this, routine); }
 
-		public void StopCoroutine(Coroutine routine)
-		{
-			if (routine != null)
-			{
-				routine.done = true;
-			}
-		}
-
 		public void StopAllCoroutines() { EngineHost.StopRoutines(this); }
 
 		// Runs on scaled time, whether or not the behaviour is enabled, until the object is destroyed.
@@ -66,8 +56,6 @@ namespace UnityEngine
 		{
 			EngineHost.invokes.Add(new EngineHost.Invocation { owner = this, method = methodName, time = Time.time + time });
 		}
-
-		public void CancelInvoke() { EngineHost.invokes.RemoveAll(i => i.owner == this); }
 
 		public static void print(object message) { Debug.Log(message); }
 	}

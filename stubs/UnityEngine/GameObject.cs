@@ -14,8 +14,6 @@ namespace UnityEngine
 		internal bool asset = EngineHost.assetDepth > 0;
 		internal int sceneId = EngineHost.sceneSeq;
 
-		public GameObject() : this("New Game Object") { }
-
 		public GameObject(string name, params Type[] components)
 		{
 			this.name = name;

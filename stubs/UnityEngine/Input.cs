@@ -32,7 +32,6 @@ namespace UnityEngine
 			now = new HashSet<object>(held);
 		}
 
-		public static bool GetKey(KeyCode key) { return now.Contains(key); }
 		public static bool GetKeyDown(KeyCode key) { return now.Contains(key) && !last.Contains(key); }
 		public static bool GetKeyUp(KeyCode key) { return !now.Contains(key) && last.Contains(key); }
 		public static bool GetButton(string buttonName) { return now.Contains(buttonName); }

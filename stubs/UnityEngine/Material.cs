@@ -31,7 +31,6 @@ namespace UnityEngine
 
 		public static void SetGlobalFloat(string name, float value) { globals[PropertyToID(name)] = value; }
 		public static void SetGlobalColor(string name, Color value) { globals[PropertyToID(name)] = value; }
-		public static float GetGlobalFloat(string name) { return Get(globals, PropertyToID(name), 0f); }
 		public static Color GetGlobalColor(string name) { return Get(globals, PropertyToID(name), default(Color)); }
 
 		internal static T Get<T>(Dictionary<int, object> values, int id, T fallback)
@@ -63,7 +62,6 @@ namespace UnityEngine
 
 		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
 
-		public bool HasProperty(string name) { return HasProperty(Shader.PropertyToID(name)); }
 		public bool HasProperty(int id) { return values.ContainsKey(id); }
 
 		public void SetColor(string name, Color value) { SetColor(Shader.PropertyToID(name), value); }

@@ -23,8 +23,6 @@ namespace UnityEngine
 
 		public HideFlags hideFlags { get; set; }
 
-		public int GetInstanceID() { return id; }
-
 		public override int GetHashCode() { return id; }
 
 		public override bool Equals(object other)
@@ -58,11 +56,6 @@ namespace UnityEngine
 		public static T Instantiate<T>(T original) where T : Object
 		{
 			return (T)EngineHost.Clone(original, null, false, null, null);
-		}
-
-		public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays = false) where T : Object
-		{
-			return (T)EngineHost.Clone(original, parent, worldPositionStays, null, null);
 		}
 
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent = null) where T : Object

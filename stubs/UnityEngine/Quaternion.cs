@@ -28,8 +28,6 @@ namespace UnityEngine
 
 		public static Quaternion Inverse(Quaternion q) { return new Quaternion(-q.x, -q.y, -q.z, q.w); }
 
-		public static float Dot(Quaternion a, Quaternion b) { return a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w; }
-
 		public Vector3 eulerAngles
 		{
 			get
@@ -74,9 +72,6 @@ namespace UnityEngine
 			Vector3 t = 2f * Vector3.Cross(u, v);
 			return v + q.w * t + Vector3.Cross(u, t);
 		}
-
-		public static bool operator ==(Quaternion a, Quaternion b) { return Dot(a, b) > 0.999999f; }
-		public static bool operator !=(Quaternion a, Quaternion b) { return !(a == b); }
 
 		public override string ToString() { return string.Format(CultureInfo.InvariantCulture, "({0:F1}, {1:F1}, {2:F1}, {3:F1})", x, y, z, w); }
 	}
@@ -135,73 +130,6 @@ namespace UnityEngine
 				{
 					r[row, c] = axes[c][row];
 				}
-			}
-			return r;
-		}
-
-		public Matrix4x4 inverse
-		{
-			get
-			{
-				double[,] a = new double[4, 8];
-				for (int i = 0; i < 4; i++)
-				{
-					for (int j = 0; j < 4; j++)
-					{
-						a[i, j] = this[i, j];
-					}
-					a[i, i + 4] = 1;
-				}
-				for (int c = 0; c < 4; c++)
-				{
-					int p = c;
-					for (int i = c + 1; i < 4; i++)
-					{
-						if (Math.Abs(a[i, c]) > Math.Abs(a[p, c])) p = i;
-					}
-					if (a[p, c] == 0) return new Matrix4x4();
-					for (int j = 0; j < 8; j++)
-					{
-						double t = a[c, j]; a[c, j] = a[p, j]; a[p, j] = t;
-					}
-					double d = a[c, c];
-					for (int j = 0; j < 8; j++) a[c, j] /= d;
-					for (int i = 0; i < 4; i++)
-					{
-						double f = a[i, c];
-						if (i == c || f == 0) continue;
-						for (int j = 0; j < 8; j++) a[i, j] -= f * a[c, j];
-					}
-				}
-				Matrix4x4 r = new Matrix4x4();
-				for (int i = 0; i < 4; i++)
-				{
-					for (int j = 0; j < 4; j++)
-					{
-						r[i, j] = (float)a[i, j + 4];
-					}
-				}
-				return r;
-			}
-		}
-
-		public Vector3 MultiplyPoint3x4(Vector3 p)
-		{
-			return MultiplyVector(p) + new Vector3(this[0, 3], this[1, 3], this[2, 3]);
-		}
-
-		public Vector3 MultiplyPoint(Vector3 p)
-		{
-			float w = this[3, 0] * p.x + this[3, 1] * p.y + this[3, 2] * p.z + this[3, 3];
-			return MultiplyPoint3x4(p) / w;
-		}
-
-		public Vector3 MultiplyVector(Vector3 v)
-		{
-			Vector3 r = new Vector3();
-			for (int i = 0; i < 3; i++)
-			{
-				r[i] = this[i, 0] * v.x + this[i, 1] * v.y + this[i, 2] * v.z;
 			}
 			return r;
 		}

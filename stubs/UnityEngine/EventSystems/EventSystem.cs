@@ -15,8 +15,6 @@ namespace UnityEngine.EventSystems
 
 	public class PointerEventData : BaseEventData
 	{
-		public int pointerId = -1;
-
 		public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
 	}
 

@@ -14,15 +14,12 @@ namespace UnityEngine.Events
 		[NonSerialized] List<Delegate> calls;
 
 		protected List<Delegate> Calls { get { return calls ?? (calls = new List<Delegate>()); } }
-
-		public void RemoveAllListeners() { Calls.Clear(); }
 	}
 
 	[Serializable]
 	public class UnityEvent : UnityEventBase
 	{
 		public void AddListener(UnityAction call) { Calls.Add(call); }
-		public void RemoveListener(UnityAction call) { Calls.Remove(call); }
 
 		public void Invoke()
 		{
@@ -37,7 +34,6 @@ namespace UnityEngine.Events
 	public class UnityEvent<T0> : UnityEventBase
 	{
 		public void AddListener(UnityAction<T0> call) { Calls.Add(call); }
-		public void RemoveListener(UnityAction<T0> call) { Calls.Remove(call); }
 
 		public void Invoke(T0 arg0)
 		{
