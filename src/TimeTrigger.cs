@@ -6,6 +6,9 @@ public class TimeTrigger : TriggerBase
 {
 	public float triggerDistance;
 
+	// Above zero, the runner must come within reachDistance of it in both x and y instead (a star).
+	public float reachDistance;
+
 	bool armed;
 
 	public override void OnLevelReset()
@@ -27,13 +30,19 @@ public class TimeTrigger : TriggerBase
 				fired = true;
 				doUpdate = false;
 			}
-			else if (x >= transform.position.x - triggerDistance)
+			else if (reachDistance > 0 ? Reaches(player.GetCenterPos(true) - (Vector2)transform.position)
+				: x >= transform.position.x - triggerDistance)
 			{
 				Fire("pass");
 			}
 			armed = true;
 		}
 		return true;
+	}
+
+	bool Reaches(Vector2 d)
+	{
+		return Mathf.Abs(d.x) < reachDistance && Mathf.Abs(d.y) < reachDistance;
 	}
 
 	public void OnTouch()

@@ -131,7 +131,7 @@ static partial class Host
 				break;
 			case '*':
 				Add<Pickup>(b);
-				Trigger(b, 0);
+				Trigger(b, 0).reachDistance = 1;
 				break;
 			case 'c':
 				Add<CheckPoint>(b, k => k.showSprite = Sr(Go("Flag", b), "flag"));
