@@ -1,7 +1,8 @@
 using UnityEngine;
 using UnityEngine.SocialPlatforms.GameCenter;
 
-// Online achievements and leaderboards through the platform's social service; nothing is sent before sign-in.
+// Online achievements and leaderboards through the platform's social service; nothing is sent
+// before sign-in.
 public class GameCenter : MonoBehaviour
 {
     void Start()

@@ -1,6 +1,7 @@
 using UnityEngine;
 
-// The player's options, kept in PlayerPrefs. Its object is the persistent game, which outlives scene loads.
+// The player's options, kept in PlayerPrefs. Its object is the persistent game, which outlives
+// scene loads.
 public class GameOptions : MonoBehaviour
 {
     public float musicVolume = 1f;

@@ -3,7 +3,8 @@ using System.Collections.Generic;
 using Newtonsoft.Json;
 using UnityEngine;
 
-// Per-track play statistics kept in PlayerPrefs (one JSON entry per track id); on the persistent game object.
+// Per-track play statistics kept in PlayerPrefs (one JSON entry per track id); on the persistent
+// game object.
 public class LevelStats : MonoBehaviour
 {
     public class Stats

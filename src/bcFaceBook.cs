@@ -2,7 +2,8 @@ using System.Collections.Generic;
 using Facebook.Unity;
 using UnityEngine;
 
-// Facebook connect: the options button logs in, and the total stars are posted as the player's score.
+// Facebook connect: the options button logs in, and the total stars are posted as the player's
+// score.
 public class bcFaceBook : MonoBehaviour
 {
     void Awake()

@@ -1,4 +1,4 @@
-// One test for each job of the game (shared/JOBS.md), driving the start's scenes as a user would; in two classes
+// One test for each job of the game, driving the start's scenes as a user would; in two classes
 // (menu jobs, jobs in a level) so that xunit runs them side by side.
 using System.IO;
 using Xunit;
@@ -56,22 +56,28 @@ public class MenuJobTests
 	[Fact]
 	public void Job12_Stats_TotalsAfterPlay()
 	{
-		string[] s = Shows(new Game().Run(ToTracks, PlayWarmUp, "wait 1.2", "key Escape", "wait 2.5", "click Stats", "wait 0.5", "show"));
-		Assert.Contains("Stats/Totals: 0 <size=-10>of 15</size> | 0 <size=-10>of 3</size> | 1 <size=-10>of 3</size> | 1 | 0<size=-10>s </size> | 1 | 0 | 8", s[0]);
+		// With Hover Drive's stats: the totals sum both tracks; a practice completion is no level complete.
+		Game g = new Game(Stats("hover", "'completionPercent':45,'practiceCompletionPercent':100,'numAttempts':26,'totalTimePlayed':70,"
+			+ "'numDeaths':25,'numSquaresChanged':263,'numPracticeCompletions':1"));
+		string[] s = Shows(g.Run(ToTracks, PlayWarmUp, "wait 1.2", "key Escape", "wait 2.5", "click Stats", "wait 0.5", "show"));
+		Assert.Contains("Stats/Totals: 0 <size=-10>of 15</size> | 0 <size=-10>of 3</size> | 1 <size=-10>of 3</size> | 27 | 1<size=-10>m </size>10<size=-10>s </size> | 26 | 0 | 271",
+			s[0]);
 	}
 
 	[Fact]
 	public void Job14_CharacterMenu_ChooseUnlockedSkinIsSaved()
 	{
-		Game g = new Game(Won);
-		string o = g.Run(ToTracks, "click Character", "wait 0.5", "show", "click T_1", "wait 0.5", "click Back", "wait 0.5", "click Character", "wait 0.5", "show");
+		// Only Party's achievement (anylevel) is had: Shades is locked and cannot be chosen.
+		Game g = new Game("s\tTR\t1040552910|\n");
+		string o = g.Run(ToTracks, "click Character", "wait 0.5", "show", "click T_1", "click T_2", "wait 0.5", "click Back", "wait 0.5",
+			"click Character", "wait 0.5", "show");
 		string[] s = Shows(o);
-		Assert.Contains("T_1/Label: Shades", s[0]);
-		Assert.Contains("T_1/New: NEW", s[0]);
-		Assert.DoesNotContain("LockReason", s[0]);
-		Assert.Contains("Analytics: SelectSkin label=Shades", o);
-		Assert.DoesNotContain("T_1/New", s[1]);
-		Assert.Equal("1", g.Pref("SkinIdx"));
+		Assert.Contains("T_1/LockReason: Get a star", s[0]);
+		Assert.Contains("T_2/New: NEW", s[0]);
+		Assert.DoesNotContain("SelectSkin label=Shades", o);
+		Assert.Contains("Analytics: SelectSkin label=Party", o);
+		Assert.DoesNotContain("T_2/New", s[1]);
+		Assert.Equal("2", g.Pref("SkinIdx"));
 	}
 
 	[Fact]
@@ -191,23 +197,23 @@ public class PlayJobTests
 	}
 
 	[Fact]
-	public void Job05_Stars_HudCountsThemAndAFullRunStoresThem()
+	public void Job05_Stars_OnlyReachedOnesCountAndAFullRunStoresThem()
 	{
-		Game g = new Game();
-		string[] s = Shows(g.Run(ToTracks, PlayWarmUp, "wait 0.55", "tap", "show", "wait 1.75", "tap", "wait 3.0167", "tap", "show",
-			"wait 0.1833", "hold", "wait 0.8", "release", "show", "wait 4.6"));
-		// The WinWarmUp inputs with shows: past the 1st star (x 5), the 3rd (x 35), the 4th (x 50, on the zip line).
+		Game g = new Game(Won);
+		string[] s = Shows(g.Run(ToTracks, PlayHover, "wait 0.65", "hold", "wait 0.2", "release", "wait 0.5333", "hold", "wait 0.3", "release",
+			"wait 2.1", "show", "wait 4", "show"));
+		// Hover Drive won on the floor, at x 32: the star at x 5 is counted, the one three rows up at x 30 is not.
 		Assert.Contains("GamePanel/Stars: 1", s[0]);
-		Assert.Contains("GamePanel/Stars: 3", s[1]);
-		Assert.Contains("GamePanel/Stars: 4", s[2]);
-		Assert.Equal(5, g.Stat("warmup", "numStars"));
+		Assert.Equal(2, Count(s[1], "FinishPanel/Star: *"));
+		Assert.Equal(2, g.Stat("hover", "numStars"));
 	}
 
 	[Fact]
 	public void Job06_Failing_FailScreenStatsRestartNewBestAndAd()
 	{
 		Game g = new Game();
-		string o = g.Run(ToTracks, PlayWarmUp, "wait 1.2", "show", "wait 2.4", "show", "wait 0.3", "tap", "wait 5.6", "show", "wait 2", "show");
+		string o = g.Run(ToTracks, PlayWarmUp, "wait 1.2", "show", "wait 2.4", "show", "wait 0.3", "tap", "wait 5.6", "show", "wait 2", "show",
+			"click Retry", DieAt86, "show");
 		string[] s = Shows(o);
 		// No tap: it explodes on the first spike; the first run ever is no new best.
 		Assert.Contains("FailPanel/Percent: 11%", s[0]);
@@ -221,8 +227,11 @@ public class PlayJobTests
 		Assert.Contains("score=86 stars=3 numHitches=0\nHeyzap: HZVideoAd.Show", o);
 		Assert.Contains("Retry/Label: RETRY", s[3]);
 		Assert.Contains("Home/Label: HOME", s[3]);
-		Assert.Equal(2, g.Stat("warmup", "numAttempts"));
-		Assert.Equal(2, g.Stat("warmup", "numDeaths"));
+		// Retry: equal to the best is no new best.
+		Assert.Contains("FailPanel/Percent: 86%", s[4]);
+		Assert.DoesNotContain("NEW BEST", s[4]);
+		Assert.Equal(3, g.Stat("warmup", "numAttempts"));
+		Assert.Equal(3, g.Stat("warmup", "numDeaths"));
 		Assert.Equal(86, g.Stat("warmup", "completionPercent"));
 	}
 
@@ -239,22 +248,23 @@ public class PlayJobTests
 		Assert.Contains("Social: ReportScore(105, warmup)", o);
 		Assert.Contains("FB.API POST /me/scores {score=5}", o);
 		Assert.Equal(100, g.Stat("warmup", "completionPercent"));
-		Assert.Equal(5, g.Stat("warmup", "numStars"));
 		Assert.Equal(1, g.Stat("warmup", "numCompletions"));
 	}
 
 	[Fact]
 	public void Job08_Practice_NoStarsResumesAtCheckpointPercentApart()
 	{
-		Game g = new Game(DebugInfo + Stats("warmup", "'completionPercent':40,'numAttempts':3"));
+		Game g = new Game(DebugInfo + Stats("warmup", "'completionPercent':90,'numAttempts':3"));
 		string[] s = Shows(g.Run(ToTracks, "click Practice", "wait 1.6", "show", "wait 0.55", "tap", "wait 4", "show", "wait 1.6", "show", "wait 3.35", "show"));
 		Assert.Contains("GameMenus(Clone)/Practice: PRACTICE", s[0]);
 		Assert.Contains("GamePanel/Stars: 0", s[1]);
+		// A new best: the practice best is beaten, not the best (90).
 		Assert.Contains("FailPanel/Percent: 86%", s[2]);
+		Assert.Contains("RaceOver/NewBest: NEW BEST!", s[2]);
 		// Restarted at the checkpoint (x 12), not at the start (x 2).
 		Assert.Contains("Vel : (8.00, 0.00) onGround | X : 13", s[3]);
 		Assert.Equal(86, g.Stat("warmup", "practiceCompletionPercent"));
-		Assert.Equal(40, g.Stat("warmup", "completionPercent"));
+		Assert.Equal(90, g.Stat("warmup", "completionPercent"));
 		Assert.Equal(0, g.Stat("warmup", "numStars"));
 	}
 

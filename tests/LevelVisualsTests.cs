@@ -13,6 +13,8 @@ public class LevelVisualsTests
 	[Fact]
 	public void Job18_LevelVisuals_FollowTheBeatTheCameraAndTheTimeOfDay()
 	{
+		string prefs = Environment.GetEnvironmentVariable("UNITY_PLAYERPREFS");
+		string proxy = Environment.GetEnvironmentVariable("http_proxy");
 		Environment.SetEnvironmentVariable("UNITY_PLAYERPREFS", new Game(Game.Won).PrefsFile);
 		Environment.SetEnvironmentVariable("http_proxy", "http://127.0.0.1:" + Game.ClosedPort());
 		TextReader stdin = Console.In;
@@ -52,6 +54,8 @@ public class LevelVisualsTests
 		{
 			Console.SetIn(stdin);
 			Console.SetOut(stdout);
+			Environment.SetEnvironmentVariable("UNITY_PLAYERPREFS", prefs);
+			Environment.SetEnvironmentVariable("http_proxy", proxy);
 		}
 		// The beacon steps 0.5 up on each beat (120 bpm) from 4: ten steps in the run.
 		Assert.Equal(4f, mover[0], 2);

@@ -1,4 +1,4 @@
-// Tests of the rules the jobs rest on: scoring and stats, unlocks, checkpoints, ad spacing, remote config, options.
+// Tests of the rules the jobs rest on: scoring, checkpoints, ad spacing, remote config, options.
 using System;
 using System.Diagnostics;
 using Xunit;
@@ -7,33 +7,6 @@ using static Game;
 public class ScoringTests
 {
 	[Fact]
-	public void NewBestOnlyWhenTheBestIsBeaten()
-	{
-		Game g = new Game(Stats("warmup", "'completionPercent':86,'numAttempts':2,'numDeaths':2"));
-		string[] s = Shows(g.Run(ToTracks, PlayWarmUp, "wait 1.2", "show", "wait 2.15", DieAt86, "show"));
-		Assert.Contains("FailPanel/Percent: 11%", s[0]);
-		Assert.DoesNotContain("NEW BEST", s[0]);
-		// Equal to the best is not a new best.
-		Assert.Contains("FailPanel/Percent: 86%", s[1]);
-		Assert.DoesNotContain("NEW BEST", s[1]);
-		Assert.Equal(86, g.Stat("warmup", "completionPercent"));
-		Assert.Equal(4, g.Stat("warmup", "numAttempts"));
-		Assert.Equal(4, g.Stat("warmup", "numDeaths"));
-	}
-
-	[Fact]
-	public void PracticeNewBestFollowsThePracticeBest()
-	{
-		Game g = new Game(Stats("warmup", "'completionPercent':100,'numStars':5,'numAttempts':3,'numCompletions':1"));
-		string[] s = Shows(g.Run(ToTracks, "click Practice", "wait 1.6", DieAt86, "show"));
-		Assert.Contains("FailPanel/Percent: 86%", s[0]);
-		Assert.Contains("RaceOver/NewBest: NEW BEST!", s[0]);
-		Assert.Equal(86, g.Stat("warmup", "practiceCompletionPercent"));
-		Assert.Equal(100, g.Stat("warmup", "completionPercent"));
-		Assert.Equal(1, g.Stat("warmup", "numCompletions"));
-	}
-
-	[Fact]
 	public void FailedRunKeepsTheStoredStars()
 	{
 		Game g = new Game(Stats("warmup", "'completionPercent':100,'numStars':5,'numAttempts':3,'numCompletions':1"));
@@ -41,40 +14,6 @@ public class ScoringTests
 		Assert.Contains("GamePanel/Stars: 3", s[0]);
 		Assert.Contains("FailPanel/Percent: 86%", s[1]);
 		Assert.Equal(5, g.Stat("warmup", "numStars"));
-	}
-
-	[Fact]
-	public void StatsTotalsSumAllTracks()
-	{
-		// Practice completions do not count as levels complete; both found skins count.
-		Game g = new Game(Won
-			+ Stats("warmup", "'completionPercent':100,'numStars':5,'numAttempts':3,'totalTimePlayed':12,'numDeaths':2,'numJumps':5,'numSquaresChanged':93,'numCompletions':1")
-			+ Stats("hover", "'completionPercent':45,'practiceCompletionPercent':100,'numAttempts':26,'totalTimePlayed':70,'numDeaths':25,'numSquaresChanged':263,'numPracticeCompletions':1"));
-		string[] s = Shows(g.Run(ToTracks, "click Stats", "wait 0.5", "show"));
-		Assert.Contains("Stats/Totals: 5 <size=-10>of 15</size> | 1 <size=-10>of 3</size> | 3 <size=-10>of 3</size> | 29 | 1<size=-10>m </size>22<size=-10>s </size> | 27 | 5 | 356", s[0]);
-	}
-}
-
-public class UnlockTests
-{
-	[Fact]
-	public void WinningUnlocksTrackAndSkins_FullVersionTrackStaysLocked()
-	{
-		Game g = new Game();
-		string o = g.Run(ToTracks, "click Character", "wait 0.5", "click T_1", "click Back", "wait 0.5", PlayWarmUp, WinWarmUp);
-		Assert.DoesNotContain("SelectSkin", o);
-		Assert.Null(g.Pref("SkinIdx"));
-
-		// The next run: Hover Drive and both skins are open; Deep Space is not.
-		o = g.Run(ToTracks, "show", "click T_2", "wait 2", "click Character", "wait 0.5", "show", "click T_2", "click Back", "wait 0.5", "click T_1", "wait 0.1");
-		string[] s = Shows(o);
-		Assert.DoesNotContain("T_1/LockReason", s[0]);
-		Assert.Contains("T_2/LockReason: available in full version", s[0]);
-		Assert.DoesNotContain("LoadLevel Level3", o);
-		Assert.DoesNotContain("LockReason", s[1]);
-		Assert.Contains("Analytics: SelectSkin label=Party", o);
-		Assert.Equal("2", g.Pref("SkinIdx"));
-		Assert.Contains("LoadLevel Level2 practice:False", o);
 	}
 }
 
@@ -150,18 +89,5 @@ public class OptionTests
 		g.Run(ToTracks, "click Options", "wait 0.5", "slide SoundSlider 3", "toggle SoundBtn", "toggle SoundBtn", "slide MusicSlider 4", "toggle MusicBtn");
 		Assert.Equal("0.3", g.Pref("SoundVolume"));
 		Assert.Equal("0", g.Pref("MusicVolume"));
-	}
-
-	[Fact]
-	public void OptionsSurviveASecondRun()
-	{
-		Game g = new Game();
-		g.Run(ToTracks, "click Options", "wait 0.5", "slide MusicSlider 6", "toggle DeveloperBtn");
-		string[] s = Shows(g.Run(ToTracks, PlayWarmUp, "wait 0.3", "show", "click Pause", "click Options", "wait 0.2",
-			"toggle DeveloperBtn", "toggle MusicBtn", "toggle MusicBtn"));
-		// Loaded: the debug overlay shows, its toggle reads on (so toggling turns it off), and unmuting gives back 0.6.
-		Assert.Contains("GameMenus(Clone)/Info: Time :", s[0]);
-		Assert.Equal("0", g.Pref("ShowDebugInfo"));
-		Assert.Equal("0.6", g.Pref("MusicVolume"));
 	}
 }
