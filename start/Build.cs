@@ -91,8 +91,7 @@ static partial class Host
 	// A particle effect with its sound; Fx is the asset that effect pools copy.
 	static ParticleExtras FxObj(string name, Object parent = null)
 	{
-		GameObject g = Go(name, parent);
-		g.AddComponent<ParticleSystem>();
+		GameObject g = Ps(parent, name).gameObject;
 		Add<AudioSource>(g, s => { s.clip = Clip(name); s.playOnAwake = false; });
 		return Add<ParticleExtras>(g);
 	}

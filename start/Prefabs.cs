@@ -50,8 +50,7 @@ static partial class Host
 	static Object UpsellCanvas()
 	{
 		GameObject g = CanvasObj("UpsellCanvas");
-		GameObject dimmer = Ui("Dimmer", g);
-		Add<Image>(dimmer);
+		GameObject dimmer = Img(g, "Dimmer").gameObject;
 		GameObject content = Ui("Content", g);
 		Upsell u = Add<Upsell>(g, x => { x.content = content; x.dimmer = dimmer.AddComponent<CanvasGroup>(); });
 		Tmp(content, "Offer", "GET THE FULL VERSION: ALL WORLDS, NO ADS");

@@ -121,15 +121,10 @@ static partial class Host
 		foreach (MonoBehaviour m in Object.FindObjectsOfType<MonoBehaviour>())
 		{
 			string s = m is Text ? ((Text)m).text : m is TMP_Text ? ((TMP_Text)m).text : "";
-			if (s != "" && m.isActiveAndEnabled && !Faded(m.transform))
+			if (s != "" && m.isActiveAndEnabled && CanvasGroup.AllAllow(m.transform, g => g.alpha != 0))
 			{
 				Console.WriteLine((m.transform.parent != null ? m.transform.parent.name + "/" : "") + m.name + ": " + s.TrimEnd('\n').Replace("\n", " | "));
 			}
 		}
-	}
-
-	static bool Faded(Transform t)
-	{
-		return t != null && (t.GetComponents<CanvasGroup>().Any(g => g.enabled && g.alpha == 0) || Faded(t.parent));
 	}
 }

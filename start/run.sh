@@ -3,7 +3,8 @@
 # http_proxy pointing at it; the game reads its commands from standard input.
 set -e
 cd "$(dirname "$0")/.."
-dotnet build Game.slnx -nologo -v q >&2
+dotnet build start/Start.csproj -nologo -v q >&2
+dotnet build stubs/ConfigServer/ConfigServer.csproj -nologo -v q >&2
 mono stubs/ConfigServer/bin/Debug/net48/ConfigServer.exe 8087 &
 server=$!
 trap 'kill $server' EXIT

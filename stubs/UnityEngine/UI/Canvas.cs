@@ -22,7 +22,7 @@ namespace UnityEngine
 		public bool blocksRaycasts = true;
 
 		// Whether every enabled group on t and its parents has the flag on.
-		internal static bool AllAllow(Transform t, Func<CanvasGroup, bool> flag)
+		public static bool AllAllow(Transform t, Func<CanvasGroup, bool> flag)
 		{
 			for (; t != null; t = t.parent)
 			{
