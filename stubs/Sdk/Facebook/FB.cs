@@ -10,11 +10,9 @@ namespace Facebook.Unity
 	{
 		public static bool IsLoggedIn { get { return AccessToken.CurrentAccessToken != null; } }
 
-		public static void Init(InitDelegate onInitComplete = null, HideUnityDelegate onHideUnity = null, string authResponse = null)
+		public static void Init()
 		{
 			Debug.Log("FB.Init");
-			if (onInitComplete != null)
-				onInitComplete();
 		}
 
 		public static void LogInWithPublishPermissions(IEnumerable<string> permissions = null, FacebookDelegate<ILoginResult> callback = null)
@@ -23,33 +21,27 @@ namespace Facebook.Unity
 			var token = new AccessToken("standin-access-token", "10000000001");
 			AccessToken.CurrentAccessToken = token;
 			if (callback != null)
-				callback(new Result(null, new Dictionary<string, object> { { "access_token", token.TokenString }, { "user_id", token.UserId } }, token));
+				callback(new Result(new Dictionary<string, object> { { "access_token", token.TokenString }, { "user_id", token.UserId } }, token));
 		}
 
 		public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback = null, IDictionary<string, string> formData = null)
 		{
 			Debug.Log("FB.API " + method + " " + query + (formData == null ? "" : " {" + string.Join(",", formData.Select(f => f.Key + "=" + f.Value)) + "}"));
-			string error = IsLoggedIn ? null : "An active access token must be used to query information about the current user.";
-			if (callback != null)
-				callback(new Result(error, new Dictionary<string, object> { { "success", error == null } }, null));
 		}
 
-		class Result : ILoginResult, IGraphResult
+		class Result : ILoginResult
 		{
-			public Result(string error, IDictionary<string, object> result, AccessToken token)
+			public Result(IDictionary<string, object> result, AccessToken token)
 			{
-				Error = error;
 				ResultDictionary = result;
 				AccessToken = token;
 			}
 
-			public string Error { get; }
+			public string Error { get { return null; } }
 			public IDictionary<string, object> ResultDictionary { get; }
 			public string RawResult { get { return JsonConvert.SerializeObject(ResultDictionary); } }
 			public bool Cancelled { get { return false; } }
 			public AccessToken AccessToken { get; }
-			public IList<object> ResultList { get { return null; } }
-			public Texture2D Texture { get { return null; } }
 		}
 	}
 
