@@ -104,6 +104,7 @@ public class CharacterMenu : bcMenu
                 custom.SetSkinSeen(i);
             }
         }
+        PlayerPrefs.Save();
 
         base.Hide(transition);
     }

@@ -53,7 +53,6 @@ public class Customization : MonoBehaviour
     {
         skins[skinIdx].isNew = false;
         PlayerPrefs.SetInt(kSeenPref + skins[skinIdx].name, 1);
-        PlayerPrefs.Save();
     }
 
     public int GetNumNewUnlocked()

@@ -97,27 +97,27 @@ public class LevelStats : MonoBehaviour
         }
     }
 
-    // True when the percent beats the best so far.
+    // Keeps the best value; true when the new one beats it.
+    static bool KeepBest(ref int best, int value)
+    {
+        bool beaten = value > best;
+        best = Mathf.Max(best, value);
+        return beaten;
+    }
+
     public bool SetPercent(string trackId, int percent)
     {
-        Stats s = GetLevelStats(trackId);
-        bool best = percent > s.completionPercent;
-        s.completionPercent = Mathf.Max(s.completionPercent, percent);
-        return best;
+        return KeepBest(ref GetLevelStats(trackId).completionPercent, percent);
     }
 
     public bool SetPracticePercent(string trackId, int percent)
     {
-        Stats s = GetLevelStats(trackId);
-        bool best = percent > s.practiceCompletionPercent;
-        s.practiceCompletionPercent = Mathf.Max(s.practiceCompletionPercent, percent);
-        return best;
+        return KeepBest(ref GetLevelStats(trackId).practiceCompletionPercent, percent);
     }
 
     public void SetStars(string trackId, int stars)
     {
-        Stats s = GetLevelStats(trackId);
-        s.numStars = Mathf.Max(s.numStars, stars);
+        KeepBest(ref GetLevelStats(trackId).numStars, stars);
     }
 
     public void SetPracticeHintShown(string trackId, bool shown)

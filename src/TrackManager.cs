@@ -1,3 +1,4 @@
+using System;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
@@ -33,14 +34,7 @@ public class TrackManager : MonoBehaviour
 
     public int GetTrackIndexFromId(string trackId)
     {
-        for (int i = 0; i < tracks.Length; ++i)
-        {
-            if (tracks[i].trackId == trackId)
-            {
-                return i;
-            }
-        }
-        return -1;
+        return Array.FindIndex(tracks, t => t.trackId == trackId);
     }
 
     public void UpdateSelectedTrack(int idx)
@@ -58,14 +52,7 @@ public class TrackManager : MonoBehaviour
     int GetPlayTrackIndex()
     {
         string scene = SceneManager.GetActiveScene().name;
-        for (int i = 0; i < tracks.Length; ++i)
-        {
-            if (tracks[i].level == scene)
-            {
-                return i;
-            }
-        }
-        return -1;
+        return Array.FindIndex(tracks, t => t.level == scene);
     }
 
     public string GetPlayTrackId()
