@@ -324,13 +324,12 @@ namespace UnityEngine
 		{
 			if (suspended == 0)
 			{
-				foreach (Component c in g.comps.ToArray())
+				foreach (GameObject x in g.Tree(true))
 				{
-					Sync(c);
-				}
-				foreach (Transform t in g.transform.kids.ToArray())
-				{
-					Refresh(t.gameObject);
+					foreach (Component c in x.comps.ToArray())
+					{
+						Sync(c);
+					}
 				}
 			}
 		}
@@ -381,26 +380,24 @@ namespace UnityEngine
 
 		static void Bury(GameObject g)
 		{
-			foreach (Component c in g.comps.ToArray())
+			foreach (GameObject x in g.Tree(true))
 			{
-				Down(c);
-			}
-			foreach (Transform t in g.transform.kids.ToArray())
-			{
-				Bury(t.gameObject);
+				foreach (Component c in x.comps.ToArray())
+				{
+					Down(c);
+				}
 			}
 		}
 
 		static void Mark(GameObject g)
 		{
-			g.destroyed = true;
-			foreach (Component c in g.comps)
+			foreach (GameObject x in g.Tree(true))
 			{
-				c.destroyed = true;
-			}
-			foreach (Transform t in g.transform.kids)
-			{
-				Mark(t.gameObject);
+				x.destroyed = true;
+				foreach (Component c in x.comps)
+				{
+					c.destroyed = true;
+				}
 			}
 		}
 
@@ -621,7 +618,7 @@ namespace UnityEngine
 				}
 				return copy;
 			}
-			if (t.IsSerializable && !IsSystem(t) && !typeof(Delegate).IsAssignableFrom(t))
+			if (t.IsSerializable && !IsSystem(t))
 			{
 				// A boxed struct from GetValue is already a copy; a class gets a new instance.
 				object copy = t.IsValueType ? v : t.GetConstructor(Members & ~BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null) != null ? Activator.CreateInstance(t, true) : FormatterServices.GetUninitializedObject(t);

@@ -51,10 +51,9 @@ namespace UnityEngine
 
 		internal void SetScene(int id)
 		{
-			sceneId = id;
-			foreach (Transform t in transform.kids)
+			foreach (GameObject g in Tree(true))
 			{
-				t.gameObject.SetScene(id);
+				g.sceneId = id;
 			}
 		}
 
@@ -117,23 +116,11 @@ namespace UnityEngine
 			}
 		}
 
-		internal static IEnumerable<T> Of<T>(IEnumerable<GameObject> gos)
-		{
-			foreach (GameObject g in gos)
-			{
-				foreach (Component c in g.comps.ToArray())
-				{
-					if (c is T)
-					{
-						yield return (T)(object)c;
-					}
-				}
-			}
-		}
+		internal static IEnumerable<T> Of<T>(IEnumerable<GameObject> gos) { return gos.SelectMany(g => g.comps.OfType<T>()); }
 
 		public Component GetComponent(Type type) { return comps.FirstOrDefault(type.IsInstanceOfType); }
-		public T GetComponent<T>() { return Of<T>(new[] { this }).FirstOrDefault(); }
-		public T[] GetComponents<T>() { return Of<T>(new[] { this }).ToArray(); }
+		public T GetComponent<T>() { return comps.OfType<T>().FirstOrDefault(); }
+		public T[] GetComponents<T>() { return comps.OfType<T>().ToArray(); }
 		public T GetComponentInChildren<T>(bool includeInactive = false) { return Of<T>(Tree(includeInactive)).FirstOrDefault(); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return Of<T>(Tree(includeInactive)).ToArray(); }
 		public T GetComponentInParent<T>() { return Of<T>(Up()).FirstOrDefault(); }

@@ -1,6 +1,7 @@
 // Engine stand-in: EngineHost.Click, a pointer click delivered as the event system's input module does.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine.EventSystems;
 
 namespace UnityEngine
@@ -18,11 +19,7 @@ namespace UnityEngine
 				return;
 			}
 			PointerEventData data = new PointerEventData(EventSystem.current);
-			List<GameObject> hovered = new List<GameObject>();
-			for (Transform t = go.transform; t != null; t = t.parent)
-			{
-				hovered.Add(t.gameObject);
-			}
+			List<GameObject> hovered = go.Up().ToList();
 
 			foreach (GameObject h in hovered)
 			{
@@ -47,29 +44,13 @@ namespace UnityEngine
 
 		static GameObject Handler<T>(GameObject go)
 		{
-			for (Transform t = go.transform; t != null; t = t.parent)
-			{
-				if (Handlers<T>(t.gameObject).Count > 0)
-				{
-					return t.gameObject;
-				}
-			}
-			return null;
+			return go.Up().FirstOrDefault(h => Handlers<T>(h).Any());
 		}
 
 		// Disabled behaviours get no events.
 		static List<T> Handlers<T>(GameObject go)
 		{
-			List<T> list = new List<T>();
-			foreach (Component c in go.GetComponents<Component>())
-			{
-				Behaviour b = c as Behaviour;
-				if (c is T && (b == null || b.isActiveAndEnabled))
-				{
-					list.Add((T)(object)c);
-				}
-			}
-			return list;
+			return go.GetComponents<T>().Where(h => !(h is Behaviour) || ((Behaviour)(object)h).isActiveAndEnabled).ToList();
 		}
 
 		static void Send<T>(GameObject go, Action<T> call)

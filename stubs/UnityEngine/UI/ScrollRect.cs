@@ -13,8 +13,9 @@ namespace UnityEngine.UI
 		{
 			get
 			{
+				Rect view = ViewRect.rect;
 				float hidden;
-				float offset = ViewRect.rect.xMin - ContentMin(out hidden);
+				float offset = view.xMin - ContentMin(view, out hidden);
 				if (hidden <= 0)
 				{
 					return offset > 0 ? 1 : 0;
@@ -23,10 +24,11 @@ namespace UnityEngine.UI
 			}
 			set
 			{
+				Rect view = ViewRect.rect;
 				float hidden;
-				float min = ContentMin(out hidden);
+				float min = ContentMin(view, out hidden);
 				Vector2 p = content.anchoredPosition;
-				p.x += ViewRect.rect.xMin - value * hidden - min;
+				p.x += view.xMin - value * hidden - min;
 				content.anchoredPosition = p;
 			}
 		}
@@ -35,7 +37,7 @@ namespace UnityEngine.UI
 
 		// The content's left edge in the view's space (rotations ignored), and how much of its width the
 		// view hides.
-		float ContentMin(out float hidden)
+		float ContentMin(Rect view, out float hidden)
 		{
 			Rect r = content.rect;
 			float x = r.xMin;
@@ -45,7 +47,7 @@ namespace UnityEngine.UI
 				x = x * t.localScale.x + t.localPosition.x;
 				scale *= t.localScale.x;
 			}
-			hidden = r.width * scale - ViewRect.rect.width;
+			hidden = r.width * scale - view.width;
 			return x;
 		}
 	}
