@@ -173,8 +173,9 @@ public class Achievements : MonoBehaviour
 				AchievementType type = (AchievementType)((int)AchievementType.STARS_5 + typeIndex);
 				if (type == AchievementType.MAX_TYPES)
 				{
-					// Only logged; the entry is still added, with MAX_TYPES as its type.
+					// Logged, and no star achievement is added past the last enum value.
 					Debug.LogError("Star count achievements overflow types enum");
+					break;
 				}
 				AddAchievementType(achv, type);
 				++typeIndex;

@@ -328,14 +328,9 @@ public class Ads : MonoBehaviour
 
 	void Update()
 	{
-		// While a request is open, Escape is not passed to the SDK either, since this returns
-		// before that check.
-		if (interstitialRequested)
-			return;
-
-
-		// Starts fetching once the next allowed show time is within the server-set load time.
-		if (nextInterstitialTime - Time.realtimeSinceStartup < ServerConfig.instance.data.interstitialLoadTime)
+		// Starts fetching once the next allowed show time is within the server-set load time,
+		// unless a request is already open.
+		if (!interstitialRequested && nextInterstitialTime - Time.realtimeSinceStartup < ServerConfig.instance.data.interstitialLoadTime)
 			RequestInterstitial();
 
 		

@@ -58,15 +58,16 @@ public class BeatMover : MovingObject
 
     public override bool UpdateLogic(float deltaTime)
     {
-        // Offscreen movers skip updating; unbounded ones use sprite visibility.
-        if (this.bounded)
+        // With skipOffscreenUpdate, offscreen movers skip updating; unbounded ones use sprite
+        // visibility.
+        if (skipOffscreenUpdate && this.bounded)
         {
             if (!this.boundsOnScreen)
             {
                 return false;
             }
         }
-        else if ((spriteRender != null) && !spriteRender.isVisible)
+        else if (skipOffscreenUpdate && (spriteRender != null) && !spriteRender.isVisible)
         {
             return false;
         }

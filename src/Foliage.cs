@@ -221,9 +221,8 @@ public class Foliage : MovingObject
             {
                 // color according to the run time
                 colorIndex = (int)(Mathf.Max(0, runTime) * this.changeRate);
-                // This uses the whole-second fraction, not changeRate, so the blend cycles once
-                // per second whatever changeRate is.
-                lerpT = (runTime - (int)runTime);
+                // The blend follows the same changeRate steps, from one colour to the next.
+                lerpT = Mathf.Max(0, runTime) * this.changeRate - colorIndex;
             }
             colorIndex += startColor;
             // The modulo wraps the index back through the palette, and startColor offsets the

@@ -56,8 +56,7 @@ public class FoliageBounds : bcGameObject
 		Vector2 min = new Vector2(100000, 100000);
 		Vector2 max = new Vector2(-100000, -100000);
 		
-		// The cast assumes every entity found is Foliage. Any other MovingObject here throws.
-		foreach (Foliage foliage in this.entities)
+		foreach (MovingObject foliage in this.entities)
 		{
 			min = Vector2.Min(min, foliage.transform.position);
 			max = Vector2.Max(max, foliage.transform.position);

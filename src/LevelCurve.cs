@@ -144,7 +144,9 @@ public class LevelCurve : bcGameObject
 
 	void CreateLineComponent()
 	{
-		lineRender = gameObject.AddComponent<LineRenderer>();
+		// A line is a second renderer, so it goes on a child of its own beside the mesh renderer.
+		lineRender = new GameObject("Line").AddComponent<LineRenderer>();
+		lineRender.transform.SetParent(transform, false);
 		lineRender.material = line.material;
 		lineRender.SetVertexCount(0);
 		lineRender.SetWidth(line.width, line.width);
@@ -628,31 +630,20 @@ public class LevelCurve : bcGameObject
 
 	void UpdateRenderPointsList()
 	{
-		// curveStep is held at least 0.1 so the sampling loop always advances and the point count
-		// stays bounded.
+		// curveStep is held at least 0.1, as in CreateRenderPointsList; the camera bounds are
+		// widened by one step.
 		curveStep = Mathf.Max(curveStep, 0.1f);
-		
-		float end = maxPos.x + curveStep;
 
 		float camMin, camMax;
 		GetLocalCameraBounds(out camMin, out camMax);
 
-		int p = 0;
-		// This loop must visit the same x values as CreateRenderPointsList with optimizeCurve off.
-		// Otherwise p would not line up with the stored points.
-		for (float x = minPos.x; x < end; x += curveStep)
+		// Each stored point is resampled at its own x, so merged points (optimizeCurve) keep
+		// their places.
+		for (int p = 0; p < pointsList.Count; p++)
 		{
-			if (x >= maxPos.x)
-			{
-				x = maxPos.x;
-				end = x;
-			}
-
-			
+			float x = pointsList[p].x;
 			if (x >= camMin && x <= camMax)
 				pointsList[p] = new Vector3(x, GetLocalCurveY(x), 0.0f);
-
-			p++;
 		}
 	}
 	
@@ -678,6 +669,7 @@ public class LevelCurve : bcGameObject
 			{
 				x = maxPos.x;
 				end = x;
+				lastPoint = GetLocalCurveY(x);
 			}
 			if (optimizeCurve)
 			{

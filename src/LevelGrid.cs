@@ -97,11 +97,11 @@ public class LevelGrid : bcGameObject {
 		{
 			if (reverse)
 			{
-				return (y.transform.position.x >= x.transform.position.x ) ? 1 : -1;
+				return y.transform.position.x.CompareTo(x.transform.position.x);
 			}
 			else
 			{
-				return (y.transform.position.x <= x.transform.position.x ) ? 1 : -1;
+				return x.transform.position.x.CompareTo(y.transform.position.x);
 			}
 		}
 	}
@@ -125,11 +125,11 @@ public class LevelGrid : bcGameObject {
 		{
 			if (reverse)
 			{
-				return (y.transform.position.x >= x.transform.position.x ) ? 1 : -1;
+				return y.transform.position.x.CompareTo(x.transform.position.x);
 			}
 			else
 			{
-				return (y.transform.position.x <= x.transform.position.x ) ? 1 : -1;
+				return x.transform.position.x.CompareTo(y.transform.position.x);
 			}
 		}
 	}
@@ -808,8 +808,7 @@ public class LevelGrid : bcGameObject {
 				{
 					if (player)
 					{
-						// This reads idxR, not idxRH, for the explosion position.
-						player.explodeX = GetGridPointPosition(idxR).x - 1f + 0.15f;
+						player.explodeX = GetGridPointPosition(idxRH).x - 1f + 0.15f;
 					}
 					return true;
 				}
@@ -1203,6 +1202,11 @@ public class LevelGrid : bcGameObject {
 			if ((int)bt != (int)BlockType.EMPTY)
 			{
 				grid[idx].type = BlockType.EMPTY;
+				if (grid[idx].gp != null)
+				{
+					DestroyImmediate(grid[idx].gp.gameObject);
+				}
+				grid[idx].gp = null;
 			}
 		}
 		// Erasing a start or end tile recomputes the completion range.

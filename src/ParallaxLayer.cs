@@ -50,12 +50,10 @@ public class ParallaxLayer : bcGameObject {
     {
         Vector3 cameraPos = Vector3.zero;
         float cameraSize = 1;
-        // The local copy stays null on the first call even after the field is filled, so the first
-        // update does nothing.
         Camera cam = this.cam;
         if (null == cam)
         {
-			this.cam = Camera.main;
+			cam = this.cam = Camera.main;
         }
         if (cam != null)
         {

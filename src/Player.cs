@@ -705,9 +705,9 @@ public class Player : bcGameObject {
         // set speed by flapping or decel
         if(controls == ControlType.TAP_SWIM) {
             if(inWater) {
-                if(lastFlapTime >= 0) {
-                    // While flapping, gravity points upward with size flapAddY / flapTime. The
-                    // defaults give -60, which adds 15 units/s of upward speed over 0.25 s.
+                if(lastFlapTime >= 0 && bcGame.gameTime - lastFlapTime < swim.flapTime) {
+                    // For flapTime after a tap, gravity points upward with size flapAddY / flapTime.
+                    // The defaults give -60, which adds 15 units/s of upward speed over 0.25 s.
                     state.gravity = -(swim.flapAddY / swim.flapTime);
                 } else {
                     state.gravity = swim.gravity;
@@ -775,7 +775,7 @@ public class Player : bcGameObject {
                 visualSmooth.y = state.oldPos.y - state.pos.y;
             }
             if(!wasOnGround && state.onGround) {
-                OnLanded(vely);
+                OnLanded(Mathf.Abs(vely));
             }
             if(!state.onGround && wasOnGround) {
                 OnLeaveGround();

@@ -121,7 +121,10 @@ public class PlayerModel : MonoBehaviour
             // afterwards.
             Color tintColor = Color.Lerp(oldColorMultiply, colorMultiply, tintAmount.GetValue());
             defaultSkinInst.SetColor(colorPropId, tintColor);
-            waterSkinInst.SetColor(colorPropId, tintColor);
+            if (waterSkinInst != null)
+            {
+                waterSkinInst.SetColor(colorPropId, tintColor);
+            }
             if (saxophone.enabled)
             {
                 saxMatInst.SetColor(colorPropId, tintColor);
@@ -134,7 +137,10 @@ public class PlayerModel : MonoBehaviour
         oldColorMultiply = Color.white;
         colorMultiply = Color.white;
         defaultSkinInst.SetColor(colorPropId, colorMultiply);
-        waterSkinInst.SetColor(colorPropId, colorMultiply);
+        if (waterSkinInst != null)
+        {
+            waterSkinInst.SetColor(colorPropId, colorMultiply);
+        }
         tintAmount.SetValue(0f);
     }
 
@@ -238,8 +244,8 @@ public class PlayerModel : MonoBehaviour
             for (int i = 0; i < attachments.Length; i++)
             {
                 int idx = attachments[i];
-                // Indices outside the array are ignored.
-                if (idx >= 0 && idx < attachedObjs.Length)
+                // Indices outside the array, and empty slots, are ignored.
+                if (idx >= 0 && idx < attachedObjs.Length && attachedObjs[idx] != null)
                 {
                     attachedObjs[idx].SetActive(true);
                     if (overrideMaterial)

@@ -42,8 +42,7 @@ public class SelectionBtnBase : MonoBehaviour
 	public int srcPartIdx;
 
 	/// <summary>
-	/// lockedReason is not passed on; the lock text keeps its old contents, since SetLocked is
-	/// given an empty string.
+	/// When locked, lockedReason becomes the lock text.
 	/// </summary>
 	public virtual void Init(string label, Sprite thumb, bool locked = false, string lockedReason = "")
 	{
@@ -60,7 +59,7 @@ public class SelectionBtnBase : MonoBehaviour
 		}
 
 		t = 1;
-		SetLocked(locked, string.Empty);
+		SetLocked(locked, lockedReason);
 	}
 
 	public virtual void SetSelected(bool selected)

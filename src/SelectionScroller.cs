@@ -41,8 +41,8 @@ public class SelectionScroller : MonoBehaviour
 		rectTransform.sizeDelta = new Vector2(scrollSize, rectTransformParent.sizeDelta.y);
 
 		// Scrollable distance in content units; normalized positions are multiplied or divided by
-		// it.
-		scrollerWidth = rectTransform.sizeDelta.x - rectTransformParent.sizeDelta.x;
+		// it, so it is kept at least 1 (a single item leaves nothing to scroll).
+		scrollerWidth = Mathf.Max(rectTransform.sizeDelta.x - rectTransformParent.sizeDelta.x, 1);
 
 		rectTransform.transform.localPosition = new Vector2(scrollerWidth / 2, rectTransform.transform.localPosition.y);
 	}

@@ -183,7 +183,7 @@ public class TrackSelectMenu : bcMenu
     void UpdatePerTrackInfo()
     {
         // Update completion bubbles at the top of each track button
-        for (int i = 0; i < refs.trackScroller.GetNumItems() - 1; i++)
+        for (int i = 0; i < trackMgr.NumTracks(); i++)
         {
             LevelStats.Stats stats = levelStats.GetLevelStats(trackMgr.GetTrackId(i));
 
@@ -314,7 +314,7 @@ public class TrackSelectMenu : bcMenu
             {
                 // On first play, an unplayed track with no normal or practice progress shows no
                 // stats.
-                displayTrackDetails = !(menuMgr.options.firstPlay && stats.numAttempts <= 0 && ((stats.completionPercent <= 0) || (stats.practiceCompletionPercent <= 0)));
+                displayTrackDetails = !(menuMgr.options.firstPlay && stats.numAttempts <= 0 && ((stats.completionPercent <= 0) && (stats.practiceCompletionPercent <= 0)));
             }
 
         }

@@ -169,7 +169,7 @@ public class bcGame : MonoBehaviour
 
         if (soundSys != null)
         {
-            Destroy(soundSys);
+            DestroyImmediate(soundSys);
         }
 
         options = FindObjectOfType<GameOptions>();
@@ -769,9 +769,9 @@ public class bcGame : MonoBehaviour
             player.OnLevelCompleted();
 
             // The finish happened partway through the last tick: timeInStep is added back to the
-            // time before that tick. Example: courseTime 30.0, fixedDeltaTime 0.02, timeInStep
-            // 0.005 gives 29.985 s, shown as 29985 ms.
-            float fPostTick = GetCourseTime() - Time.fixedDeltaTime + timeInStep;
+            // time before that tick. Example: courseTime 30.0, a 1/480 s tick, timeInStep 0.001
+            // gives about 29.999 s, shown as 29999 ms.
+            float fPostTick = GetCourseTime() - (1.0f / kPlayerTicksPerSecond) * fixedDeltaScale + timeInStep;
 
             finishTimeMs = (int)Mathf.RoundToInt(fPostTick * 1000.0f);
             finishNewBest = IncrementLevelStats(trackMgr.GetPlayTrackId(), (int)fPostTick, 100, GetNumSquaresChanged());

@@ -47,7 +47,7 @@ static partial class Host
 		Add<BeatColor>(lights, b => { b.change = BeatColor.ChangeTime.WITH_POINT_COUNT; b.colors = new[] { Color.blue, Color.green }; b.pulse.enabled = true; b.pulse.beatLine = 0; });
 		Mesh(Go("Crystal", lights), "Gem", Mat("crystal")).gameObject.tag = "BeatLight";
 		GameObject water = Go("Water", null, 14, -1);
-		Add<LevelCurve>(water, c => { c.optimizeCurve = false; c.minPos = new Vector2(0, -2); c.maxPos = new Vector2(5, 1); c.curveMesh.showMesh = true; c.curveMesh.material = Mat("water"); });
+		Add<LevelCurve>(water, c => { c.minPos = new Vector2(0, -2); c.maxPos = new Vector2(5, 1); c.curveMesh.showMesh = true; c.curveMesh.material = Mat("water"); });
 		for (int i = 0; i < 3; i++)
 		{
 			Add<SplinePoint>(Go("Point", water, i * 2.5f, i == 1 ? 0.3f : 0));

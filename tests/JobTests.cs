@@ -249,6 +249,8 @@ public class PlayJobTests
 		Assert.Contains("FB.API POST /me/scores {score=5}", o);
 		Assert.Equal(100, g.Stat("warmup", "completionPercent"));
 		Assert.Equal(1, g.Stat("warmup", "numCompletions"));
+		// The finish line is crossed 7.0 s in, partway through a 1/480 s tick.
+		Assert.Equal(7, g.Stat("warmup", "totalTimePlayed"));
 	}
 
 	[Fact]
@@ -277,6 +279,8 @@ public class PlayJobTests
 		string[] s = Shows(o);
 		Assert.Contains("PauseMenu/Paused: PAUSED", s[0]);
 		Assert.Contains("Time : 0.43", s[0]);
+		// Escape also goes to the ads, to close one that is showing, while the next ad is fetched.
+		Assert.Contains("Heyzap: OnBackPressed", s[0]);
 		Assert.Contains("Heyzap: HZBannerAd.ShowWithOptions(top)", o);
 		Assert.Contains("Heyzap: HZBannerAd.Hide", s[0]);
 		// Resumed: no pause menu, time goes on.

@@ -27,6 +27,7 @@ public class LevelVisualsTests
 		var hills = new List<float>();
 		var timeOfDay = new List<float>();
 		var fern = new List<float>();
+		var water = new List<float>();
 		try
 		{
 			Assembly.LoadFrom(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Start.exe")).GetType("Host")
@@ -47,6 +48,7 @@ public class LevelVisualsTests
 					hills.Add(GameObject.Find("Hills").transform.position.x);
 					timeOfDay.Add(UnityEngine.Object.FindObjectOfType<TimeOfDay>().GetPercent());
 					fern.Add(GameObject.Find("Fern").transform.eulerAngles.z);
+					water.Add(GameObject.Find("Water").GetComponent<MeshFilter>().mesh.vertices.Max(v => v.x));
 				}
 			}
 		}
@@ -72,5 +74,7 @@ public class LevelVisualsTests
 		Assert.True(timeOfDay.Max() > 0.4f && timeOfDay.Last() < timeOfDay.Max(), "time of day " + timeOfDay.Max());
 		// The fern, on screen from the start, sways with the beat.
 		Assert.True(fern.Distinct().Count() > 10, "fern still");
+		// The water's wave moves its surface points (merged where they lined up) up and down, never along: it still ends at 5.
+		Assert.Equal(5f, water.Min());
 	}
 }
