@@ -295,11 +295,11 @@ public class LevelGrid : bcGameObject {
 			}
 			gridSq sq = grid[idx];
 
-			if ((int)sq.type != (int)BlockType.EMPTY && state == 0)
+			if (sq.type != BlockType.EMPTY && state == 0)
 			{
 				state = 1;
 			}
-			if ((int)sq.type == (int)BlockType.EMPTY && state == 1)
+			if (sq.type == BlockType.EMPTY && state == 1)
 			{
 				return GridWorldPos(sx, y).y;
 			}
@@ -561,9 +561,9 @@ public class LevelGrid : bcGameObject {
 			{
 				// Overlap compares centres against a full tile minus the fudge, which suits a
 				// one-unit player beside a one-unit tile.
-				Vector2 delta = gp.GetPos() - gridOffset;
+				Vector2 center = gp.GetPos() - gridOffset;
 
-				Vector2 dv = pos - delta;
+				Vector2 dv = pos - center;
 				if (Mathf.Abs(dv.x) <= (1 - xfudge) )
 				if (Mathf.Abs(dv.y) <= (1 - yfudge) )
 				{
@@ -580,9 +580,9 @@ public class LevelGrid : bcGameObject {
 			GridPoint gp = grid[idx].gp;
 			if (gp)
 			{
-				Vector2 delta = gp.GetPos() - gridOffset;
+				Vector2 center = gp.GetPos() - gridOffset;
 
-				Vector2 dv = pos - delta;
+				Vector2 dv = pos - center;
 				if (Mathf.Abs(dv.x) <= (1 - xfudge) )
 				{
 					return true;
@@ -599,9 +599,9 @@ public class LevelGrid : bcGameObject {
 			GridPoint gp = grid[idx].gp;
 			if (gp)
 			{
-				Vector2 delta = gp.GetPos() - gridOffset;
+				Vector2 center = gp.GetPos() - gridOffset;
 				
-				Vector2 dv = pos - delta;
+				Vector2 dv = pos - center;
 				float dot = Mathf.Abs(Vector2.Dot( dv, upVec));
 				// The vertical test is projected on the up vector so it holds under flipped
 				// gravity. This one is strict (<), unlike the horizontal test.
@@ -707,8 +707,8 @@ public class LevelGrid : bcGameObject {
 	}
 	public void ResolveBlock( ref PlayerState p, GridPoint gp, Vector2 normal, bool setVel = true)
 	{
-		Vector2 delta = gp.GetPos() - gridOffset;
-		Vector2 diff = p.pos - delta;
+		Vector2 center = gp.GetPos() - gridOffset;
+		Vector2 diff = p.pos - center;
 
 		// The runner is pushed along the normal until its centre is playerSize from the block
 		// centre. With the default of 1, that puts a unit runner flush against a unit tile.
@@ -726,11 +726,11 @@ public class LevelGrid : bcGameObject {
 	public bool CheckCollision( ref PlayerState p, Player player, bool isPlayer = true)
 	{
 		Vector2 upVec = -p.gravityDir;
-		Vector2 right = upVec * (playerSize * 0.5f);
+		Vector2 halfUp = upVec * (playerSize * 0.5f);
 		// Forward is the up vector turned a quarter turn and scaled to just under half a tile. The
 		// 0.99 keeps the front and back probes from landing in the neighbouring cell when the
 		// runner sits exactly on a tile boundary.
-		Vector2 forward = new Vector2(right.y, -right.x) * 0.99f;
+		Vector2 forward = new Vector2(halfUp.y, -halfUp.x) * 0.99f;
 
 		// Forward is flipped to face the direction of travel, so idxR is always the leading probe
 		// and idxL the trailing one.
@@ -741,19 +741,19 @@ public class LevelGrid : bcGameObject {
 
 		// Three probes sit half a tile below the centre (back, front, middle) and three sit half a
 		// tile above it. Rounding each probe picks the cell it falls in.
-		int idxL = GetGridIndex(p.pos - right - forward);
-		int idxR = GetGridIndex(p.pos - right + forward);
-		int idxM = GetGridIndex(p.pos - right);
+		int idxL = GetGridIndex(p.pos - halfUp - forward);
+		int idxR = GetGridIndex(p.pos - halfUp + forward);
+		int idxM = GetGridIndex(p.pos - halfUp);
 
-		int idxLH = GetGridIndex(p.pos + right - forward);
-		int idxRH = GetGridIndex(p.pos + right + forward);
-		int idxMH = GetGridIndex(p.pos + right);
+		int idxLH = GetGridIndex(p.pos + halfUp - forward);
+		int idxRH = GetGridIndex(p.pos + halfUp + forward);
+		int idxMH = GetGridIndex(p.pos + halfUp);
 
 		bool oldOnGround = p.onGround;
 
 		// The vertical speed is measured along the up vector scaled by half the player size, so
 		// only its sign is used. This keeps the up/down tests correct when gravity is flipped.
-		float yVel = Vector2.Dot( right, p.vel);
+		float yVel = Vector2.Dot( halfUp, p.vel);
 		bool goingDown = (yVel < 0f);
 		bool goingUp = (yVel > 0f);
 		p.onGround = false;
@@ -765,7 +765,7 @@ public class LevelGrid : bcGameObject {
 		// grazing the edge of a block during a jump does not count as a wall hit. Non-player
 		// simulations skip this filter.
 		if (!goingUp 
-		    || !(bool)player
+		    || !player
 		    || OverlapsHorizontal(p.pos, idxR, hFudge))
 		if ( OverlapsVertical( p.pos, upVec, idxR, vFudge))
 		{
@@ -796,7 +796,7 @@ public class LevelGrid : bcGameObject {
 			}
 		}
 		if (!goingDown 
-		    || !(bool)player
+		    || !player
 		    || OverlapsHorizontal(p.pos, idxRH, hFudge))
 		if (OverlapsVertical( p.pos, upVec, idxRH, vFudge))
 		{
@@ -928,9 +928,9 @@ public class LevelGrid : bcGameObject {
 			// sqrt(2·|g|·h). For example, with gravity 20 and height 1, that is sqrt(40) ≈ 6.32.
 			// Otherwise the speed is the incoming speed times trampolineMul, sent back the
 			// opposite way.
-			float m = GetSpeedForJumpHeight( p.gravity, trampolineMinJumpHeight);
-			float rem = Mathf.Max(m, Mathf.Abs( p.vel.y * trampolineMul));
-			p.vel.y = -Mathf.Sign(p.vel.y) * rem;
+			float minSpeed = GetSpeedForJumpHeight( p.gravity, trampolineMinJumpHeight);
+			float speed = Mathf.Max(minSpeed, Mathf.Abs( p.vel.y * trampolineMul));
+			p.vel.y = -Mathf.Sign(p.vel.y) * speed;
 			
 			// The runner must leave the ground state, or it would snap back onto the trampoline
 			// next frame.
@@ -950,8 +950,7 @@ public class LevelGrid : bcGameObject {
 			// Multiplying by upVec.y sends the bounce against gravity in either orientation,
 			// giving bouncerHeight of rise. For example, with gravity 20 and height 2.2, the speed
 			// is sqrt(88) ≈ 9.38.
-			float vel = GetSpeedForJumpHeight(p.gravity, bouncerHeight) * upVec.y;
-			p.vel.y = vel;
+			p.vel.y = GetSpeedForJumpHeight(p.gravity, bouncerHeight) * upVec.y;
 		}
 		else
 		{
@@ -960,8 +959,7 @@ public class LevelGrid : bcGameObject {
 
 				if (CheckBlock(idxR, BlockType.BOUNCE, true) || CheckBlock(idxL, BlockType.BOUNCE, true))
 				{
-					float vel = GetSpeedForJumpHeight(p.gravity, bouncerHeight) * upVec.y;
-					p.vel.y = vel;
+					p.vel.y = GetSpeedForJumpHeight(p.gravity, bouncerHeight) * upVec.y;
 				}
 			}
 
@@ -971,8 +969,7 @@ public class LevelGrid : bcGameObject {
 		// A bouncer touched from below, with the head probe, launches the other way.
 		if (CheckBlock(idxMH, BlockType.BOUNCE, true))
 		{
-			float vel = GetSpeedForJumpHeight(p.gravity, bouncerHeight) * -upVec.y;
-			p.vel.y = vel;
+			p.vel.y = GetSpeedForJumpHeight(p.gravity, bouncerHeight) * -upVec.y;
 		}
 		
 		//KILL ////////////////////////////////////////////
@@ -1130,7 +1127,7 @@ public class LevelGrid : bcGameObject {
 	{
 		int idx = GetIndex(x,y);
 		// Temporary squares never overwrite an occupied cell, so static tiles always win.
-		if (idx >= 0 && (int)grid[idx].type == (int)BlockType.EMPTY)
+		if (idx >= 0 && grid[idx].type == BlockType.EMPTY)
 		{
 			grid[idx].type = type;
 			grid[idx].gp = gp;
@@ -1193,13 +1190,12 @@ public class LevelGrid : bcGameObject {
 
 	public void EraseGridPoint(int x, int y)
 	{
-		string gridName = GetName(x,y);
 		BlockType bt = BlockType.EMPTY;
 		int idx = GetIndex(x,y);
 		if (idx >= 0)
 		{
 			bt = grid[idx].type;
-			if ((int)bt != (int)BlockType.EMPTY)
+			if (bt != BlockType.EMPTY)
 			{
 				grid[idx].type = BlockType.EMPTY;
 				if (grid[idx].gp != null)
@@ -1219,10 +1215,10 @@ public class LevelGrid : bcGameObject {
 	public GridPoint GetGridPoint(int x, int y)
 	{
 		string gridName = GetName(x,y);
-		GameObject gp = GameObject.Find(gridName);
-		if (gp != null)
+		GameObject go = GameObject.Find(gridName);
+		if (go != null)
 		{
-			return gp.GetComponent<GridPoint>() as GridPoint;
+			return go.GetComponent<GridPoint>();
 		}
 		return null;
 	}
@@ -1250,7 +1246,7 @@ public class LevelGrid : bcGameObject {
 		rectMaxX = Mathf.Min(rectMaxX, gridSizeX-1);
 		rectMaxY = Mathf.Min(rectMaxY, gridSizeY-1);
 
-		int ggg;
+		int idx;
 
 		for (int x=rectMinX;x<=rectMaxX; x++)
 		{
@@ -1258,10 +1254,10 @@ public class LevelGrid : bcGameObject {
 			{
 				// The same column-major layout as GetIndex, computed directly. This is only valid
 				// after the rect has been clamped into the grid.
-				ggg = x * gridSizeY + y;
-				if ((int)grid[ggg].type != (int)BlockType.EMPTY)
+				idx = x * gridSizeY + y;
+				if (grid[idx].type != BlockType.EMPTY)
 				{
-					result.Add( grid[ggg].gp.transform );
+					result.Add( grid[idx].gp.transform );
 				}
 			}
 		}
@@ -1336,7 +1332,7 @@ public class LevelGrid : bcGameObject {
 					saveTransforms.Add(sctr);
 				}
 
-				SpriteRenderer sp = go.GetComponent<SpriteRenderer>() as SpriteRenderer;
+				SpriteRenderer sp = go.GetComponent<SpriteRenderer>();
 				if (setColor)
 				{
 					sp.color = GetTileColor();
@@ -1368,7 +1364,7 @@ public class LevelGrid : bcGameObject {
 			if (bt == BlockType.BREAKABLE && squarePrefabs.colorBreakable
 			    || bt == BlockType.KILL && squarePrefabs.colorKill)
 			{
-				SpriteRenderer sp = go.GetComponent<SpriteRenderer>() as SpriteRenderer;
+				SpriteRenderer sp = go.GetComponent<SpriteRenderer>();
 				if (sp!=null)
 				{
 					if (setColor)
@@ -1391,8 +1387,7 @@ public class LevelGrid : bcGameObject {
 	#region convenience
 	public void DestroyChildren (Transform root, string checkString)
 	{
-		int num = root.childCount;
-		for (int i=num-1;i>=0;i--)
+		for (int i=root.childCount-1;i>=0;i--)
 		{
 			Transform tr = root.GetChild(i);
 			if (tr.gameObject.name.Contains( checkString))
