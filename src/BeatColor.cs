@@ -162,18 +162,18 @@ public class BeatColor : bcGameObject
         return true;
     }
 
-    public int GetColorIndex(int t)
+    public int GetColorIndex(int index)
     {
         if (loopColors)
         {
             // Negative indices clamp to 0 before wrapping; e.g. with 3 colors, 4 maps to 1 and -2
             // to 0.
-            return Mathf.Max(t, 0) % colors.Length;
+            return Mathf.Max(index, 0) % colors.Length;
         }
         else
         {
             // Without looping the last color holds; e.g. with 3 colors, 5 maps to 2.
-            return Mathf.Clamp(t, 0, colors.Length - 1);
+            return Mathf.Clamp(index, 0, colors.Length - 1);
         }
     }
 

@@ -17,15 +17,14 @@ public class BoundsRenderer : MonoBehaviour {
 	/// Builds a square yellow empty frame of the given side length, with edges 0.025 units thick.
 	/// </summary>
 	static public BoundsRenderer CreateBoundsObject(float size) {
-		GameObject a = new GameObject("bounds");
-		Garletec2dMesh mesh = a.AddComponent<Garletec2dMesh>();
+		GameObject boundsObj = new GameObject("bounds");
+		Garletec2dMesh mesh = boundsObj.AddComponent<Garletec2dMesh>();
 		mesh.width = size;
 		mesh.height = size;
 		mesh.style = Garletec2dMeshStyle.EmptyFrame;
 		mesh.color = Color.yellow;
 		mesh.frameThickness = new Vector2(0.025f, 0.025f);
-		BoundsRenderer b = a.AddComponent<BoundsRenderer>();
-		return b;
+		return boundsObj.AddComponent<BoundsRenderer>();
 	}
 
 	/// <summary>

@@ -151,16 +151,16 @@ public class Foliage : MovingObject
 
 		if (rotateDegs != 0)
 		{
-			float rads = initialRot + (Mathf.Cos(a * rotateSpeed + initialSeed) * rotateDegs) / Mathf.PI;
+			float angle = initialRot + (Mathf.Cos(a * rotateSpeed + initialSeed) * rotateDegs) / Mathf.PI;
 			if (secondaryScale > 0)
 			{
 				// allow the rotation to go forwards more than it goes backwards
 				// makes the pendulum motions look more fluid
 				// note: the secondaryScale should be a small number like 0.1
-				rads += Mathf.Cos(a * rotateSpeed * secondarySpeed + initialSeed) * rotateDegs * secondaryScale / Mathf.PI;
+				angle += Mathf.Cos(a * rotateSpeed * secondarySpeed + initialSeed) * rotateDegs * secondaryScale / Mathf.PI;
 			}
 			
-			transform.localEulerAngles = new Vector3(0, 0, rads);
+			transform.localEulerAngles = new Vector3(0, 0, angle);
 		}
 
 		float activateScale = 1.0f;

@@ -376,7 +376,7 @@ public class LevelCurve : bcGameObject
 	{
 		// A ceiling flips the normal so it points down, away from the solid side. The normal comes
 		// from a central difference 0.015 either side of the point.
-		float mult = (int)type == (int)CurveType.FLOOR ? 1.0f : -1.0f;
+		float mult = type == CurveType.FLOOR ? 1.0f : -1.0f;
 		
 		Vector2 normal = (new Vector2(GetWorldPosY(xPosWS - 0.015f) - GetWorldPosY(xPosWS + 0.015f), 0.03f)) * mult;
 		
@@ -390,23 +390,23 @@ public class LevelCurve : bcGameObject
 		Vector2 velocity = Vector2.zero;
 		if (morphCurve != null)
 		{
-			float ma = morphAmount;
-			float oldPos = GetWorldPosY(xPosWS);
+			float savedMorphAmount = morphAmount;
+			float curY = GetWorldPosY(xPosWS);
 			morphAmount = lastMorphAmount;
-			float newPos = GetWorldPosY(xPosWS);
-			morphAmount = ma;
-			velocity += new Vector2(0.0f, (oldPos - newPos) / Time.fixedDeltaTime);
+			float prevY = GetWorldPosY(xPosWS);
+			morphAmount = savedMorphAmount;
+			velocity += new Vector2(0.0f, (curY - prevY) / Time.fixedDeltaTime);
 		}
 
 		if (waterCurves.Length > 0)
 		{
-			float wt = waveTime;
-			float oldPos = GetWorldPosY(xPosWS);
+			float savedWaveTime = waveTime;
+			float curY = GetWorldPosY(xPosWS);
 			waveTime = lastWaveTime;
-			float newPos = GetWorldPosY(xPosWS);
-			waveTime = wt;
+			float prevY = GetWorldPosY(xPosWS);
+			waveTime = savedWaveTime;
 
-			velocity += new Vector2(0.0f, (oldPos - newPos) / Time.fixedDeltaTime);
+			velocity += new Vector2(0.0f, (curY - prevY) / Time.fixedDeltaTime);
 		}
 
 		return velocity;
@@ -427,13 +427,13 @@ public class LevelCurve : bcGameObject
 		// The new point is inserted before the first point with a larger x, so the list stays
 		// sorted by x. A duplicate x goes after the existing ones.
 		int n = curvePoints.Count;
-		int use = n;
+		int insertIndex = n;
 		for (int i = 0 ; i < n; i++)
 		{
 			Vector2 oldVal = curvePoints[i].pos;
 			if (oldVal.x > xPos)
 			{
-				use = i;
+				insertIndex = i;
 				break;
 			}
 		}
@@ -454,7 +454,7 @@ public class LevelCurve : bcGameObject
 			newPoint.rightVel = rightVel;
 		}
 
-		curvePoints.Insert(use, newPoint);
+		curvePoints.Insert(insertIndex, newPoint);
 	}
 	
 	public void SetPoint(float xPos, float yPos, float leftVel, float rightVel, bool allowTopMesh, bool collision, int i)
@@ -468,33 +468,33 @@ public class LevelCurve : bcGameObject
 	
 	public void SetFromChildren(bool bAllowEmpty, bool setBounds = false)
 	{
-		List <Transform> m = new List<Transform>(GetComponentsInChildren<Transform>());
+		List <Transform> children = new List<Transform>(GetComponentsInChildren<Transform>());
 
-		m.Remove(this.transform);
+		children.Remove(this.transform);
 
 		// Children are sorted by world x, so SetPoint can rely on index order matching the sorted
 		// points. This sort returns 1 for equal x, which is not a consistent comparison.
-		m.Sort(delegate(Transform x, Transform y) {
+		children.Sort(delegate(Transform x, Transform y) {
 			return x.position.x < y.position.x ? -1 : 1;
 		});
 		
-		if (m.Count == 0 && bAllowEmpty == false)
+		if (children.Count == 0 && bAllowEmpty == false)
 		{
 			return;
 		}
 
 		// With an unchanged count, the existing points are updated in place. Any other count
 		// rebuilds the whole list.
-		if (m.Count == curvePoints.Count)
+		if (children.Count == curvePoints.Count)
 		{
-			for (int i = 0 ; i < m.Count; i++)
+			for (int i = 0 ; i < children.Count; i++)
 			{
-				SplinePoint p = m[i].GetComponent<SplinePoint>();
+				SplinePoint p = children[i].GetComponent<SplinePoint>();
 				if (p != null)
 				{
 					// The y value and the tangents are negated to match the flipped y that
 					// GetLocalCurveY undoes.
-					SetPoint(m[i].localPosition.x, -m[i].localPosition.y, -p.tangent, 
+					SetPoint(children[i].localPosition.x, -children[i].localPosition.y, -p.tangent, 
 				         p.useRightTangent ? -p.rightTangent : -p.tangent, p.allowTopMesh, p.collision, i);
 				}
 			}
@@ -503,12 +503,12 @@ public class LevelCurve : bcGameObject
 		{
 			Clear();
 
-			for (int i = 0 ; i < m.Count; i++)
+			for (int i = 0 ; i < children.Count; i++)
 			{
-				SplinePoint p = m[i].GetComponent<SplinePoint>();
+				SplinePoint p = children[i].GetComponent<SplinePoint>();
 				if (p != null)
 				{
-					AddPoint(m[i].localPosition.x, -m[i].localPosition.y, -p.tangent, 
+					AddPoint(children[i].localPosition.x, -children[i].localPosition.y, -p.tangent, 
 				         p.useRightTangent ? -p.rightTangent : -p.tangent, p.allowTopMesh, p.collision, false);
 				}
 			}
@@ -520,15 +520,15 @@ public class LevelCurve : bcGameObject
 			minPos.x = 100000.0f;
 			maxPos.x = -100000.0f;
 			
-			for (int i = 0 ; i < m.Count; i++)
+			for (int i = 0 ; i < children.Count; i++)
 			{
-				if (m[i].localPosition.x < minPos.x)
+				if (children[i].localPosition.x < minPos.x)
 				{
-					minPos.x = m[i].localPosition.x;
+					minPos.x = children[i].localPosition.x;
 				}
-				if (m[i].localPosition.x > maxPos.x)
+				if (children[i].localPosition.x > maxPos.x)
 				{
-					maxPos.x = m[i].localPosition.x;
+					maxPos.x = children[i].localPosition.x;
 				}
 			}
 		}
@@ -659,7 +659,7 @@ public class LevelCurve : bcGameObject
 		
 		float deviation = -100000.0f;
 		float lastOffset = 0.0f;
-		float lastPoint = GetLocalCurveY(minPos.x);
+		float lastY = GetLocalCurveY(minPos.x);
 		int i = 0;
 		for (float x = minPos.x; x < end; x += curveStep)
 		{
@@ -669,16 +669,16 @@ public class LevelCurve : bcGameObject
 			{
 				x = maxPos.x;
 				end = x;
-				lastPoint = GetLocalCurveY(x);
+				lastY = GetLocalCurveY(x);
 			}
 			if (optimizeCurve)
 			{
-				float nextPoint = x + curveStep;
-				float y = GetLocalCurveY(nextPoint);
+				float nextX = x + curveStep;
+				float y = GetLocalCurveY(nextX);
 
 				// Merging starts only after one point has been kept and never skips the final step
 				// to maxPos.x. This way both ends of the curve are always emitted.
-				if (i > 0 && nextPoint <= maxPos.x)
+				if (i > 0 && nextX <= maxPos.x)
 				{
 					// lastOffset extrapolates the last kept slope one step further. A sample
 					// within combineTolerance of that straight-line guess is dropped.
@@ -688,23 +688,22 @@ public class LevelCurve : bcGameObject
 
 					if (dist < combineTolerance)
 					{
-						lastPoint = y;
+						lastY = y;
 					
 						continue;
 					}
 				}
 				
-				deviation = y - lastPoint;
-				lastOffset = lastPoint + deviation;
-				pointsList.Add(new Vector3(x, lastPoint, 0.0f));
+				deviation = y - lastY;
+				lastOffset = lastY + deviation;
+				pointsList.Add(new Vector3(x, lastY, 0.0f));
 				i++;
 				
-				lastPoint = y;
+				lastY = y;
 			}
 			else
 			{
-				Vector3 newPos = new Vector3(x, GetLocalCurveY(x), 0.0f);
-				pointsList.Add(newPos);
+				pointsList.Add(new Vector3(x, GetLocalCurveY(x), 0.0f));
 			}
 		}
 	}
@@ -882,9 +881,7 @@ public class LevelCurve : bcGameObject
 			float yMin = minPos.y;
 			float yMax = maxPos.y;
 
-			int c = vertStart; 
-		
-			for (int i = 0, v = c; i < numPoints; v += 2, i++)
+			for (int i = 0, v = vertStart; i < numPoints; v += 2, i++)
 			{
 				// On a reused mesh only points inside the camera range are rewritten; points
 				// outside keep their last positions, and triangles and normals are left as they
@@ -981,10 +978,10 @@ public class LevelCurve : bcGameObject
 			{
 				// Each pair of adjacent points forms a quad of two triangles over vertices v, v+1,
 				// v+2, v+3. Fewer than two points gives zero triangles.
-				int minOffset = (numPoints - 1) * 2;
-				int[] newTriangles = new int[minOffset * 3];
+				int numTriangles = (numPoints - 1) * 2;
+				int[] newTriangles = new int[numTriangles * 3];
 
-				for (int i = 0, v = 0; i < minOffset; v += 2, i += 2)
+				for (int i = 0, v = 0; i < numTriangles; v += 2, i += 2)
 				{
 					int t = i * 3;
 					newTriangles[t++] = vertStart + v;

@@ -93,21 +93,21 @@ public class ParallaxLayer : bcGameObject {
 				// rather than the world origin.
 				cameraPos -= zone.transform.position;
 				
-				float localScale = zone.transform.lossyScale.x;
+				float zoneScale = zone.transform.lossyScale.x;
 				// Skips the divide when the scale is zero or negative.
-				if (localScale > 0)
+				if (zoneScale > 0)
 				{
-                	cameraPos /= localScale;
+                	cameraPos /= zoneScale;
 				}
 			}
             
             // A scroll scale of 1 (with zs 1) cancels movement, so the layer tracks the world. 0
             // makes the layer follow the camera exactly.
-            float localScaleX = 1.0f - zs * scrollScale.x;
-            float localScaleY = 1.0f - zs * scrollScale.y;
+            float followX = 1.0f - zs * scrollScale.x;
+            float followY = 1.0f - zs * scrollScale.y;
             
-            float parX = (cameraPos.x * localScaleX);
-            float parY = (cameraPos.y * localScaleY);
+            float parX = (cameraPos.x * followX);
+            float parY = (cameraPos.y * followY);
 
             Vector3 scrollPos = new Vector3(parX, parY, transform.localPosition.z);
             if (transform.localPosition != scrollPos)

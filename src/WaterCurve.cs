@@ -24,8 +24,8 @@ public class WaterCurve : MonoBehaviour {
 		if (waves != null) {
 			for (int i = 0; i < waves.Length; ++i) {
 				// A zero length gives a division by zero and a non-finite height.
-				float time = xPos * Mathf.PI / waves[i].length - waveTime * waves[i].scroll;
-				height += Mathf.Sin(time) * (waves[i].height * scale);
+				float phase = xPos * Mathf.PI / waves[i].length - waveTime * waves[i].scroll;
+				height += Mathf.Sin(phase) * (waves[i].height * scale);
 			}
 		}
 
