@@ -213,20 +213,20 @@ public class CameraFollow : bcGameObject {
 				// calculate the local position of camera and apply margin
 				float orthoSize = useDirectMinMax ? 0: cam.orthographicSize;
 				float camHalfWidth = orthoSize * cam.aspect;
-				float camStepXRel = minXAndY.x + camHalfWidth;
-				float camStepXRelMax = maxXAndY.x - camHalfWidth;
-				float topClamp = yMinLerp.GetValue() + orthoSize;	// the ortho size is half the field of view (camera height)
-				float bottomClamp = yMaxLerp.GetValue() - orthoSize;
+				float minCamX = minXAndY.x + camHalfWidth;
+				float maxCamX = maxXAndY.x - camHalfWidth;
+				float minCamY = yMinLerp.GetValue() + orthoSize;	// the ortho size is half the field of view (camera height)
+				float maxCamY = yMaxLerp.GetValue() - orthoSize;
 
 				// When the bounds are narrower than the view, the camera centres between the
 				// clamps instead of clamping to an inverted range.
-				targetX = camStepXRelMax > camStepXRel ?
-					Mathf.Clamp(targetX, camStepXRel, camStepXRelMax) :
-					(camStepXRelMax + camStepXRel) * 0.5f;
+				targetX = maxCamX > minCamX ?
+					Mathf.Clamp(targetX, minCamX, maxCamX) :
+					(maxCamX + minCamX) * 0.5f;
 
-				targetY = bottomClamp > topClamp ?
-					Mathf.Clamp(targetY, topClamp, bottomClamp) :
-					(bottomClamp + topClamp) * 0.5f;
+				targetY = maxCamY > minCamY ?
+					Mathf.Clamp(targetY, minCamY, maxCamY) :
+					(maxCamY + minCamY) * 0.5f;
 			}
 		}
 

@@ -150,12 +150,12 @@ public class ParticleExtras : bcGameObject
 		deactivateTime = 0;
 	}
 
-	public void Show(bool enabled)
+	public void Show(bool show)
 	{
 		for (int i = 0; i < partSystems.Count; ++i)
 		{
 			if (partSystems[i].particleRender != null)
-				partSystems[i].particleRender.enabled = enabled;
+				partSystems[i].particleRender.enabled = show;
 		}
 	}
 

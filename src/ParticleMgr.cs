@@ -32,7 +32,7 @@ public class ParticleMgr : MonoBehaviour
 				//most of these particle system object will always be rotated -90 so we rotate them here
 				Vector3 initialPos = new Vector3(-5000, -5000, 100);
 				// Pool objects start far off screen so they stay unseen until first spawned.
-				objs[i] = Instantiate(template, initialPos, Quaternion.Euler(new Vector3(-90, 0, 0))) as GameObject;
+				objs[i] = Instantiate(template, initialPos, Quaternion.Euler(new Vector3(-90, 0, 0)));
 				objs[i].transform.parent = poolParent.transform;
 				ParticleExtras particleExtras = objs[i].GetComponent<ParticleExtras>();
 				if( particleExtras )
@@ -57,11 +57,11 @@ public class ParticleMgr : MonoBehaviour
 		}
 	}
 
-	public void CacheFX(ParticleExtras newType, int size = 6)
+	public void CacheFX(ParticleExtras fxPrefab, int size = 6)
 	{
-		if (newType == null) return;
+		if (fxPrefab == null) return;
 
-		GameObject go = newType.gameObject;
+		GameObject go = fxPrefab.gameObject;
 		int newSlot = -1;
 		// Scans every slot so a duplicate template returns early; the last empty slot found is
 		// used.

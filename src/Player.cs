@@ -305,8 +305,7 @@ public class Player : bcGameObject {
                 anims.SetTrigger(param);
             }
             anims.speed = speed;
-            bool showSaxophone = false;
-            showSaxophone = param == "GroovingSpinsSaxophone";
+            bool showSaxophone = param == "GroovingSpinsSaxophone";
             model.ShowSaxophone(showSaxophone);
         }
     }
@@ -398,14 +397,14 @@ public class Player : bcGameObject {
         }
         // The target is converted into state space, which is offset from transform space by
         // gridOffset.
-        Vector2 tp = (Vector2)endTarget.transform.position - gridOffset;
+        Vector2 targetPos = (Vector2)endTarget.transform.position - gridOffset;
         // Move toward end target
-        if(state.pos.x < tp.x) {
+        if(state.pos.x < targetPos.x) {
             // Fly toward the final bullseye
             if(endStage < 1) {
                 if(controls == ControlType.TAP_JUMP) {
                     // Start jump at a distance before the target
-                    if(state.pos.x > tp.x - endTarget.distToJump) {
+                    if(state.pos.x > targetPos.x - endTarget.distToJump) {
                         endStage = 1;
                         Jump(false);
                     }
@@ -413,13 +412,13 @@ public class Player : bcGameObject {
                     // Non-jump modes switch off gravity and fly in a straight line. The vertical
                     // speed is (height gap / horizontal gap) * vx, so the player reaches the
                     // target height plus hoverOffsetY just as it reaches the target x. dist is
-                    // greater than zero inside this branch because pos.x < tp.x.
-                    state.gravity = (0);
-                    float dist = tp.x - state.pos.x;
+                    // greater than zero inside this branch because pos.x < targetPos.x.
+                    state.gravity = 0;
+                    float dist = targetPos.x - state.pos.x;
                     // solve for equations v = d/t, where t is dx / vx
-                    state.vel.y = ((tp.y - state.pos.y + endTarget.hoverOffsetY) / dist) * state.vel.x;
+                    state.vel.y = ((targetPos.y - state.pos.y + endTarget.hoverOffsetY) / dist) * state.vel.x;
                     // Switch from hover to end sequence jump (flap)
-                    if(state.pos.x > tp.x - endTarget.distHover) {
+                    if(state.pos.x > targetPos.x - endTarget.distHover) {
                         endStage = 1;
                     }
                 }
@@ -797,12 +796,12 @@ public class Player : bcGameObject {
         model.Explode();
     }
 
-    void OnLanded(float speed) {
+    void OnLanded(float landSpeed) {
         if(!inWater) {
             model.SetFXActive(model.groundFX, ParticleParam.PLAY, true);
         }
         // Play a landing sound if landing from some distance or above
-        if(speed > 1.0f) {
+        if(landSpeed > 1.0f) {
             game.soundSys.PlaySoundAtPos(sounds.landSnd, state.pos);
         }
     }

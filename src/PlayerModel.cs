@@ -156,10 +156,10 @@ public class PlayerModel : MonoBehaviour
         gameObject.SetActive(false);
     }
 
-    public void ShowSaxophone(bool enabled)
+    public void ShowSaxophone(bool show)
     {
-        saxophone.enabled = enabled;
-        if (enabled)
+        saxophone.enabled = show;
+        if (show)
         {
             saxaphoneFx.Play();
         }
