@@ -332,10 +332,10 @@ public class Achievements : MonoBehaviour
 			Debug.Log("LoadAchievements " + achieveString + "  count " + achievementList.Length);
 		}
 		
-		foreach(string aString in achievementList) 
+		foreach(string savedHash in achievementList) 
 		{
 			int index;
-			if (achievementLookupDict.TryGetValue(aString, out index))
+			if (achievementLookupDict.TryGetValue(savedHash, out index))
 			{
 				achievements[index].unlocked = true;
 			}
@@ -354,8 +354,7 @@ public class Achievements : MonoBehaviour
 			{
 				// Saves hashes rather than ids; string.GetHashCode must stay the same between
 				// runs, or saved unlocks will not load again.
-				string aString = achievements[i].onlineId.GetHashCode() + "|";
-				toWrite += aString;
+				toWrite += achievements[i].onlineId.GetHashCode() + "|";
 			}
 		}
 
@@ -589,10 +588,10 @@ public class Achievements : MonoBehaviour
 	/// <param name="id">Identifier. ex "stars5"</param>
 	public int GetAchievementIndex(string id)
 	{
-		int achievementId;
-		if (achievementLookupDict.TryGetValue(id.GetHashCode().ToString(), out achievementId))
+		int achievementIdx;
+		if (achievementLookupDict.TryGetValue(id.GetHashCode().ToString(), out achievementIdx))
 		{
-			return achievementId;
+			return achievementIdx;
 		}
 		return -1;
 	}

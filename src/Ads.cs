@@ -224,7 +224,7 @@ public class Ads : MonoBehaviour
 		{
 			// The editor has no SDK callbacks, so a load result is simulated after 5 to 15
 			// seconds.
-			Garletec.Async.Wait(this, (float)Random.Range(5, 15), () =>
+			Garletec.Async.Wait(this, Random.Range(5, 15), () =>
 			{
 				// simulate a random failure rate
 				if (Random.Range(0, 100) < simulateFailureRate)

@@ -17,15 +17,15 @@ public class EtcUtils : MonoBehaviour {
 	/// </summary>
 	void OnEnable() {
 		EtceteraAndroidManager.alertButtonClickedEvent += AlertButtonClicked;
-		EtceteraAndroidManager.alertCancelledEvent += AlertCancelledEvent;
+		EtceteraAndroidManager.alertCancelledEvent += AlertCancelled;
 	}
 
 	void OnDisable() {
 		EtceteraAndroidManager.alertButtonClickedEvent -= AlertButtonClicked;
-		EtceteraAndroidManager.alertCancelledEvent -= AlertCancelledEvent;
+		EtceteraAndroidManager.alertCancelledEvent -= AlertCancelled;
 	}
 
-	void AlertCancelledEvent() {
+	void AlertCancelled() {
 		dialogShowing = false;
 	}
 

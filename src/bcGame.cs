@@ -578,9 +578,9 @@ public class bcGame : MonoBehaviour
         player.RestartPlayer(startPos);
         gameCamera.OnCameraReset(false, player.gameObject, startFromCheckpoint);
 
-        foreach (GridPoint grid in gridObjs.objList)
+        foreach (GridPoint point in gridObjs.objList)
         {
-            grid.OnLevelReset();
+            point.OnLevelReset();
         }
 
         levelGrid.ResetMovingSquares();
@@ -773,7 +773,7 @@ public class bcGame : MonoBehaviour
             // gives about 29.999 s, shown as 29999 ms.
             float fPostTick = GetCourseTime() - (1.0f / kPlayerTicksPerSecond) * fixedDeltaScale + timeInStep;
 
-            finishTimeMs = (int)Mathf.RoundToInt(fPostTick * 1000.0f);
+            finishTimeMs = Mathf.RoundToInt(fPostTick * 1000.0f);
             finishNewBest = IncrementLevelStats(trackMgr.GetPlayTrackId(), (int)fPostTick, 100, GetNumSquaresChanged());
 
             CheckLevelCompleteAchievements();
@@ -783,8 +783,6 @@ public class bcGame : MonoBehaviour
             ReportScore(100 + starsThisRun);
             ReportStars(levelStats.GetTotalStars());
 
-            const int LevelFinishEventID = 4;
-
             string trackId = trackMgr.GetPlayTrackId();
             var parameters = new Dictionary<string, string>();
             parameters.Add("totalPlays", levelStats.GetTotalPlays().ToString());
@@ -793,7 +791,7 @@ public class bcGame : MonoBehaviour
             parameters.Add("stars", starsThisRun.ToString());
             parameters.Add("numHitches", perf.numHitches.ToString());
 
-            bcAnalytics.LogEventWithParameters((AnalyticEvent)LevelFinishEventID, trackId, parameters);
+            bcAnalytics.LogEventWithParameters(AnalyticEvent.FinishLevel, trackId, parameters);
 
             perf.LogHitches(trackMgr.GetPlayTrackId());
         } 
@@ -809,15 +807,13 @@ public class bcGame : MonoBehaviour
             bestReportedScore = score;
         }
 
-        const int LevelScoreEventID = 3;
-
         string trackId = trackMgr.GetPlayTrackId();
         var parameters = new Dictionary<string, string>();
         parameters.Add("score", score.ToString());
         parameters.Add("stars", starsThisRun.ToString());
         parameters.Add("numHitches", perf.numHitches.ToString());
 
-        bcAnalytics.LogEventWithParameters((AnalyticEvent)LevelScoreEventID, trackId, parameters);
+        bcAnalytics.LogEventWithParameters(AnalyticEvent.PlayLevel, trackId, parameters);
 
     }
 
@@ -1043,7 +1039,7 @@ public class bcGame : MonoBehaviour
 
         // Positive means real time is ahead of the ticks run so far, negative means the simulation
         // is ahead.
-        int tickDiff = (int)(timeTicks - tickTarget);
+        int tickDiff = timeTicks - tickTarget;
 
         // Drift beyond 6 ticks (about 12.5 ms) is too large to correct one tick at a time, so this
         // frame jumps straight to real time and logs the frame as a hitch unless paused.
