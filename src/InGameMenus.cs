@@ -172,8 +172,7 @@ public class InGameMenus : MonoBehaviour
             }
             this.timeStringBuilder.Append(hundredths);
 
-            var timeString = this.timeStringBuilder.ToString();
-            this.inGameTimeText.text = timeString;
+            this.inGameTimeText.text = this.timeStringBuilder.ToString();
         }
     }
 
@@ -330,9 +329,9 @@ public class InGameMenus : MonoBehaviour
         }
     }
 
-	public void SetAttempt(int num)
+	public void SetAttempt(int attempts)
 	{
-        this.preRaceUI.SetAttempt(num);
+        this.preRaceUI.SetAttempt(attempts);
     }
 
 	/// <summary>

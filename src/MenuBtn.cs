@@ -16,7 +16,7 @@ public class MenuBtn : MonoBehaviour, IPointerClickHandler, IPointerDownHandler,
     public GameObject visualObject;
     public bool isBackButton;
 
-    private bool wasClicked = false;
+    private bool isPressed = false;
 
     public Vector3 clickSize = new Vector3(1.2f, 1.2f, 1.2f);
 
@@ -54,13 +54,13 @@ public class MenuBtn : MonoBehaviour, IPointerClickHandler, IPointerDownHandler,
 	public void OnPointerDown(PointerEventData data)
 	{
         this.visualObject.transform.localScale = this.clickSize;
-        this.wasClicked = true;
+        this.isPressed = true;
     }
 
 	public void OnPointerUp(PointerEventData data)
 	{
         this.visualObject.transform.localScale = Vector3.one;
-        this.wasClicked = false;
+        this.isPressed = false;
     }
 
 	public void OnPointerExit(PointerEventData data)
@@ -73,7 +73,7 @@ public class MenuBtn : MonoBehaviour, IPointerClickHandler, IPointerDownHandler,
 	/// </summary>
 	public void OnPointerEnter(PointerEventData data)
     {
-        if (this.wasClicked)
+        if (this.isPressed)
         {
             this.visualObject.transform.localScale = this.clickSize;
         }

@@ -40,7 +40,7 @@ public class OptionsMenu : bcMenu
         if (this.postOptionsInit)
         {
             // Slider runs 0..maxSliderVal; with 10, a value of 7 stores 0.7.
-            this.options.SetMusicVolume((float)newVal / maxSliderVal);
+            this.options.SetMusicVolume(newVal / maxSliderVal);
             this.SetOptionsChecks();
         }
     }
@@ -49,7 +49,7 @@ public class OptionsMenu : bcMenu
     {
         if (this.postOptionsInit)
         {
-            this.options.SetSoundVolume((float)newVal / maxSliderVal);
+            this.options.SetSoundVolume(newVal / maxSliderVal);
             this.SetOptionsChecks();
 
             if (this.menuMgr)

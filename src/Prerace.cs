@@ -12,10 +12,10 @@ public class Prerace : MonoBehaviour
         gameObject.SetActive(true);
     }
 
-    // num counts the runs already ended this session, so the first run is attempt 1.
-    public void SetAttempt(int num)
+    // attempts counts the runs already ended this session, so the first run is attempt 1.
+    public void SetAttempt(int attempts)
     {
-        attemptText.text = "Attempt " + (num + 1);
+        attemptText.text = "Attempt " + (attempts + 1);
     }
 
     public void SetLevelName(string levelName)

@@ -28,7 +28,7 @@ public class SelectionScroller : MonoBehaviour
 	private List<SelectionBtnBase> itemList = new List<SelectionBtnBase>();
 	private bcMenu parentMenu;
 
-	public void Init(bcMenu inParentMenu, int numTracks)
+	public void Init(bcMenu inParentMenu, int numItems)
 	{
 		parentMenu = inParentMenu;
 
@@ -36,7 +36,7 @@ public class SelectionScroller : MonoBehaviour
 		RectTransform rectTransformParent = scrollView.GetComponent<RectTransform>();
 
 		// Account for all items, plus padding so somewhere to the left/right
-		int scrollSize = horizontalStep * numTracks;
+		int scrollSize = horizontalStep * numItems;
 		scrollSize += (int)(rectTransformParent.sizeDelta.x - horizontalStep);
 		rectTransform.sizeDelta = new Vector2(scrollSize, rectTransformParent.sizeDelta.y);
 
@@ -119,8 +119,7 @@ public class SelectionScroller : MonoBehaviour
 	public void ScrollToItem(int targetIdx)
 	{
 		// Current scroll position converted from normalized 0..1 to content units.
-		float pos = scrollView.horizontalNormalizedPosition * scrollerWidth;
-		startPosX = pos;
+		startPosX = scrollView.horizontalNormalizedPosition * scrollerWidth;
 		targetPosX = horizontalStep * targetIdx;
 		// Leaving autoScrollTime at -1 when already there avoids a needless animation.
 		if(startPosX != targetPosX) autoScrollTime = 0;

@@ -44,7 +44,7 @@ public class TrackBtn : SelectionBtnBase
 		}
 	}
 
-	public void SetLocked(bool locked, int starsNeeded, int starCount)
+	public void SetLocked(bool locked, int starsNeeded, int totalStars)
 	{
 		if(lockStar)
 		{
@@ -52,7 +52,7 @@ public class TrackBtn : SelectionBtnBase
 		}
 
 		// Forces monospaced font to right align lock which is what we want to do
-		string reason = string.Empty + starCount +" / "+starsNeeded;
+		string reason = string.Empty + totalStars +" / "+starsNeeded;
 		base.SetLocked(locked, reason);
 	}
 

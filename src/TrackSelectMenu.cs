@@ -112,8 +112,7 @@ public class TrackSelectMenu : bcMenu
         // Show lock icon and stars required to unlock
         for (int i = 0; i < refs.trackScroller.GetNumItems(); i++)
         {
-            System.Object item = refs.trackScroller.GetItem(i);
-            TrackBtn btn = item as TrackBtn;
+            TrackBtn btn = refs.trackScroller.GetItem(i) as TrackBtn;
 
             // Scroller items past the track count (the "Soon" entry) have no lock state and are
             // skipped.
@@ -121,10 +120,10 @@ public class TrackSelectMenu : bcMenu
             {
                 // A track whose achievement has a star cost shows stars needed against the current
                 // total; otherwise it shows the achievement's text requirement.
-                int starCount = GetTrackUnlockStarCount(i);
-                if (starCount > 0)
+                int starsNeeded = GetTrackUnlockStarCount(i);
+                if (starsNeeded > 0)
                 {
-                    btn.SetLocked(!trackMgr.tracks[i].isUnlocked, starCount, totalStars);
+                    btn.SetLocked(!trackMgr.tracks[i].isUnlocked, starsNeeded, totalStars);
                 }
                 else
                 {
@@ -298,11 +297,11 @@ public class TrackSelectMenu : bcMenu
 
     const string PracticeHintPref = "ShownPracticeModeHint";
 
-    public void UpdateTrackDetails(int track)
+    public void UpdateTrackDetails(int trackIdx)
     {
         bool displayTrackDetails = false;
 
-        string trackId = trackMgr.GetTrackId(track);
+        string trackId = trackMgr.GetTrackId(trackIdx);
 
         LevelStats.Stats stats = null;
         // An empty id stands for a non-track entry; details stay hidden and stats stays null.
@@ -310,7 +309,7 @@ public class TrackSelectMenu : bcMenu
         {
             stats = levelStats.GetLevelStats(trackId);
 
-            if (trackMgr.tracks[track].isUnlocked)
+            if (trackMgr.tracks[trackIdx].isUnlocked)
             {
                 // On first play, an unplayed track with no normal or practice progress shows no
                 // stats.
@@ -323,9 +322,9 @@ public class TrackSelectMenu : bcMenu
         {
             // Pluralizes "play" except when exactly one attempt was made, e.g. "0 plays", "1
             // play", "3 plays".
-            string s = (stats.numAttempts == 1) ? "" : "s";
+            string pluralSuffix = (stats.numAttempts == 1) ? "" : "s";
             refs.trackPercent.text = stats.completionPercent + "<size=30> %</size>\n";
-            refs.trackStats.text = stats.numAttempts + " <size=-5>play" + s + "</size>\n" + bcUtil.GetTimeString(stats.totalTimePlayed, "<size=-10> *</size> ");
+            refs.trackStats.text = stats.numAttempts + " <size=-5>play" + pluralSuffix + "</size>\n" + bcUtil.GetTimeString(stats.totalTimePlayed, "<size=-10> *</size> ");
 
             // Percent is 0 to 100; sliders take 0 to 1, so 75 becomes 0.75.
             refs.trackPercentSlider.value = stats.completionPercent * 0.01f;

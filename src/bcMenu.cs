@@ -7,7 +7,7 @@ public class bcMenu : MonoBehaviour
 {
     protected Animator anim;
     protected MenuMgr menuMgr;
-    protected MenuBtn prevBtn;
+    protected MenuBtn backBtn;
 
     public GameObject[] backgroundObjects;
     public bool deactivateOnHide;
@@ -21,22 +21,22 @@ public class bcMenu : MonoBehaviour
         menuMgr = FindObjectOfType<MenuMgr>();
 
         anim = GetComponent<Animator>();
-        // If several back buttons exist, the last one found becomes prevBtn.
+        // If several back buttons exist, the last one found becomes backBtn.
         MenuBtn[] menuBtns = GetComponentsInChildren<MenuBtn>();
         foreach (MenuBtn btn in menuBtns)
         {
             if (btn.isBackButton)
             {
-                prevBtn = btn;
+                backBtn = btn;
             }
         }
     }
 
     public void OnBackClicked()
     {
-        if (prevBtn != null)
+        if (backBtn != null)
         {
-            prevBtn.DoAction();
+            backBtn.DoAction();
         }
     }
 
@@ -105,7 +105,7 @@ public class bcMenu : MonoBehaviour
     {
     }
 
-    public virtual void ScrollerItemSelected(int srcIdx, bool directCLick)
+    public virtual void ScrollerItemSelected(int srcIdx, bool directClick)
     {
 
     }
