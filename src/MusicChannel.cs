@@ -25,9 +25,9 @@ public class MusicChannel
 	private float optionsVolume = 1f;
 	private string name = string.Empty;
 
-	public void InitSource(GameObject obj, string inName)
+	public void InitSource(GameObject host, string inName)
 	{
-		source = obj.AddComponent<AudioSource>();
+		source = host.AddComponent<AudioSource>();
 		source.loop = loopMusic;
 		source.spatialBlend = 0.0f;
 		source.ignoreListenerVolume = true;
@@ -50,7 +50,7 @@ public class MusicChannel
 	{
 		// Four multipliers and a fixed 0.8 headroom, e.g. fade 1, ad 1, clip 1, options 0.5 gives
 		// 0.4.
-		return Mathf.Clamp01(normalFade.volume * adFade.volume * clipVolume * optionsVolume * 0.8f);
+		return Mathf.Clamp01(normalFade.volume * adFade.volume * clipVolume * optionsVolume * SoundSys.kMaxVolume);
 	}
 
 	public void UpdateMusicState(bool playMusic, AudioClip inMusicClip, float inClipVolume, bool fadeOnStart)
@@ -98,7 +98,7 @@ public class MusicChannel
 			case MusicFade.FADE_IN: normalFade.StartFade(1f, blendTime); break;
 			case MusicFade.FADE_OUT: normalFade.StartFade(0f, blendTime); break;
 			case MusicFade.DUCK_MUSIC: normalFade.StartFade(SoundSys.duckedMusicVolume, blendTime); break;
-			case MusicFade.DUCK_MUSIC_AD: adFade.StartFade(0f, blendTime); break;
+			case MusicFade.DUCK_MUSIC_AD: adFade.StartFade(SoundSys.duckedMusicAdVolume, blendTime); break;
 			case MusicFade.UNDUCK_MUSIC_AD: adFade.StartFade(1f, blendTime); break;
 		}
 	}

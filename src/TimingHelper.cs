@@ -16,11 +16,11 @@ public class TimingHelper : MonoBehaviour
 	public BeatLine[] beatLines = new BeatLine[0];
 	public float[] points = new float[0];       // course times (s), ascending
 
-	float time;
+	float courseTime;
 
 	public void TickBeatTiming(float courseTime)
 	{
-		time = courseTime;
+		this.courseTime = courseTime;
 	}
 
 	// Beats of the line passed by time: 0 before the first beat, 1 from the first beat on.
@@ -44,7 +44,7 @@ public class TimingHelper : MonoBehaviour
 		}
 
 		BeatLine line = beatLines[beatLine];
-		float sinceFirst = time - line.offset;
+		float sinceFirst = courseTime - line.offset;
 		if (sinceFirst < 0)
 		{
 			return 0;

@@ -12,8 +12,8 @@ public static class bcUtil
 		return a + (b - a) * (1f + u * u * ((overshoot + 1f) * u + overshoot));
 	}
 
-	// Elastic ease-out: p1 is the period of the wobble and p2 its phase shift (a quarter period).
-	public static float ElasticLerp(float a, float b, float t, float p1 = 0.30f, float p2 = 0.075f)
+	// Elastic ease-out: period is the wobble's period and phaseShift a quarter of it.
+	public static float ElasticLerp(float a, float b, float t, float period = 0.30f, float phaseShift = 0.075f)
 	{
 		if (t <= 0f)
 		{
@@ -23,7 +23,7 @@ public static class bcUtil
 		{
 			return b;
 		}
-		float k = Mathf.Pow(2f, -10f * t) * Mathf.Sin((t - p2) * (2f * Mathf.PI) / p1) + 1f;
+		float k = Mathf.Pow(2f, -10f * t) * Mathf.Sin((t - phaseShift) * (2f * Mathf.PI) / period) + 1f;
 		return a + (b - a) * k;
 	}
 

@@ -84,14 +84,14 @@ namespace Garletec
 				yield return null;
 		}
 
-		public static Coroutine ActionAsCoroutine(this MonoBehaviour obj, Action<Action> actionWithDoneAction)
+		public static Coroutine ActionAsCoroutine(this MonoBehaviour host, Action<Action> actionWithDoneAction)
 		{
-			return obj.StartCoroutine(_ActionAsCoroutine(actionWithDoneAction));
+			return host.StartCoroutine(_ActionAsCoroutine(actionWithDoneAction));
 		}
 
-		public static void CoroutineWithDoneAction(this MonoBehaviour obj, IEnumerator coroutine, Action doneAction)
+		public static void CoroutineWithDoneAction(this MonoBehaviour host, IEnumerator coroutine, Action doneAction)
 		{
-			obj.StartConditionalCoroutine(coroutine, () => { return true; }, () => { return true; }, null, () =>
+			host.StartConditionalCoroutine(coroutine, () => { return true; }, () => { return true; }, null, () =>
 			{
 				doneAction.SafeCall();
 			});
@@ -124,17 +124,17 @@ namespace Garletec
 			doneAction.SafeCall();
 		}
 
-		public static void Wait(this MonoBehaviour obj, float seconds, Action doneAction, bool useRealTimeInGame = false)
+		public static void Wait(this MonoBehaviour host, float seconds, Action doneAction, bool useRealTimeInGame = false)
 		{
 			// Outside play mode WaitForSeconds is not used; elapsed real time is polled instead.
 			if (!Application.isPlaying)
 			{
 				float t = Time.realtimeSinceStartup;
-				WaitForCondition(obj, () => { return (Time.realtimeSinceStartup - t) >= seconds; }, doneAction);
+				WaitForCondition(host, () => { return (Time.realtimeSinceStartup - t) >= seconds; }, doneAction);
 			}
 			else
 			{
-				obj.StartCoroutine(_Wait(seconds, doneAction, useRealTimeInGame));
+				host.StartCoroutine(_Wait(seconds, doneAction, useRealTimeInGame));
 			}
 		}
 
@@ -143,15 +143,15 @@ namespace Garletec
 			AsyncHandler.instance.Wait(seconds, doneAction);
 		}
 
-		public static void WaitOneFrame(this MonoBehaviour obj, Action doneAction)
+		public static void WaitOneFrame(this MonoBehaviour host, Action doneAction)
 		{
 			if (!Application.isPlaying)
 			{
-				WaitForCondition(obj, () => { return true; }, doneAction);
+				WaitForCondition(host, () => { return true; }, doneAction);
 			}
 			else
 			{
-				obj.StartCoroutine(_WaitOneFrame(doneAction));
+				host.StartCoroutine(_WaitOneFrame(doneAction));
 			}
 		}
 
@@ -167,9 +167,9 @@ namespace Garletec
 			doneAction.SafeCall();
 		}
 
-		public static void WaitForCondition(this MonoBehaviour obj, Func condition, Action doneAction)
+		public static void WaitForCondition(this MonoBehaviour host, Func condition, Action doneAction)
 		{
-			obj.StartCoroutine(_WaitForConditionCoroutine(condition, doneAction));
+			host.StartCoroutine(_WaitForConditionCoroutine(condition, doneAction));
 		}
 
 		public static void WaitForCondition(Func condition, Action doneAction)
@@ -217,17 +217,17 @@ namespace Garletec
 		}
 
 		/// <summary>
-		/// actionToRepeat gets the index from 0 to num-1, a continue callback and a stop callback;
-		/// num of 0 or less calls doneAction at once.
+		/// actionToRepeat gets the index from 0 to count-1, a continue callback and a stop callback;
+		/// count of 0 or less calls doneAction at once.
 		/// </summary>
-		public static void Repeat(int num, Action<int, Action, Action> actionToRepeat, Action doneAction = null)
+		public static void Repeat(int count, Action<int, Action, Action> actionToRepeat, Action doneAction = null)
 		{
 			int i = 0;
 			Action next = null;
 			next = () =>
 			{
 				i++;
-				if (i > num)
+				if (i > count)
 				{
 					doneAction.SafeCall();
 					return;
@@ -328,17 +328,17 @@ namespace Garletec
 			}
 		}
 
-		public static Coroutine StartConditionalCoroutine(this MonoBehaviour obj, IEnumerator coroutine, Func keepAliveCondition)
+		public static Coroutine StartConditionalCoroutine(this MonoBehaviour host, IEnumerator coroutine, Func keepAliveCondition)
 		{
-			return obj.StartConditionalCoroutine(coroutine, null, keepAliveCondition, null, null);
+			return host.StartConditionalCoroutine(coroutine, null, keepAliveCondition, null, null);
 		}
 
 		/// <summary>
 		/// pauseAction is accepted but never invoked.
 		/// </summary>
-		public static Coroutine StartConditionalCoroutine(this MonoBehaviour obj, IEnumerator coroutine, Func keepRunningCondition, Func keepAliveCondition, Action pauseAction, Action doneAction)
+		public static Coroutine StartConditionalCoroutine(this MonoBehaviour host, IEnumerator coroutine, Func keepRunningCondition, Func keepAliveCondition, Action pauseAction, Action doneAction)
 		{
-			return obj.StartCoroutine(_ConditionalCoroutine(coroutine, keepRunningCondition, keepAliveCondition, doneAction));
+			return host.StartCoroutine(_ConditionalCoroutine(coroutine, keepRunningCondition, keepAliveCondition, doneAction));
 		}
 	}
 }
